@@ -1,0 +1,43 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GraphicalTrip : MonoBehaviour
+{
+    public Image whiteScreen;
+    public Image whiteVignette;
+    public float duration;
+
+    bool active = false;
+    Color c;
+    Color c2;
+    float totalTime = 0f;
+
+    void Start()
+    {
+        c = whiteScreen.color;
+        c2 = whiteVignette.color;
+        c.a = 0;
+        c2.a = 0;
+        whiteScreen.color = c;
+        whiteVignette.color = c2;
+
+        // Both images fade to full opacity over 30 seconds from alpha zero.
+        whiteScreen.CrossFadeAlpha(1, 30, false);
+        whiteVignette.CrossFadeAlpha(1, 30, false);
+        
+    }
+
+    void Update()
+    {
+
+        // active is never set true, so this loop never runs; the fade comes only from
+        // CrossFadeAlpha.
+        while (active && totalTime < duration)
+        {
+            totalTime += Time.deltaTime;
+            c.a +=Time.deltaTime * .01f;
+            c2.a += Time.deltaTime * .01f;
+            
+        }
+    }
+}

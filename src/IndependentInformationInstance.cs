@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.Events;
+using System.Collections;
+public class IndependentInformationInstance : InformationInstance
+{
+    public UnityAction onComplete { get; set; }
+
+    protected override void Start()
+    {
+        // Plays the sequence with no follow point as soon as the instance starts; onComplete is
+        // not called on this path.
+        StartCoroutine(PlaySequence(null));
+    }
+
+    private IEnumerator Sequence()
+    {
+        yield return StartCoroutine(PlaySequence(null));
+        // onComplete must be set before this runs, or the call throws.
+        onComplete();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds only a transform reference.
+/// </summary>
+public class SpeechBubble
+{
+	public Transform bubble;
+}
