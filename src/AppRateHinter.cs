@@ -1,5 +1,4 @@
 using UnityEngine;
-using Gamelogic.Extensions;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 

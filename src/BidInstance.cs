@@ -1,4 +1,3 @@
-using Common.UI;
 using System;
 using System.Collections;
 using UnityEngine;
@@ -228,7 +227,7 @@ public class BidInstance : NotificationInstance
       //The bid wasn't interrupted, that means it timed out!
       Analytics.CustomEvent("bidInteractions", new System.Collections.Generic.Dictionary<string, object>{{"bid", "missed"}});
 
-      SendMessageUpwards(nameof(OnBubbleLifeTimeEnd), this);
+      SendMessageUpwards("OnBubbleLifeTimeEnd", this);
     }
   }
 
@@ -247,7 +246,7 @@ public class BidInstance : NotificationInstance
       yield return null;
     }
 
-    SendMessageUpwards(nameof(OnBubbleLifeTimeEnd), this);
+    SendMessageUpwards("OnBubbleLifeTimeEnd", this);
   }
 
   public override void Cancel()

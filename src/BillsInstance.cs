@@ -86,7 +86,7 @@ public class BillsInstance : NotificationInstance
       yield break;
     }
 
-    SendMessageUpwards(nameof(OnBubbleLifeTimeEnd), this);
+    SendMessageUpwards("OnBubbleLifeTimeEnd", this);
   }
 
   //NOTE: Copy/paste from BidInstance
@@ -108,6 +108,6 @@ public class BillsInstance : NotificationInstance
       yield return null;
     }
 
-    SendMessageUpwards(nameof(OnBubbleLifeTimeEnd), this);
+    SendMessageUpwards("OnBubbleLifeTimeEnd", this);
   }
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Gamelogic.Extensions.Algorithms;
 using UnityStandardAssets.ImageEffects;
 
 public class CameraEffects : MonoBehaviour {

@@ -1,4 +1,4 @@
-using AICustomerPersona;
+using static AICustomerPersona;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -49,9 +49,8 @@ public class DebugScreen : MonoBehaviour
 	private void ChangeFameTarget()
 	{
 		fameTarget++;
-		// Lens_Crafting_One and later values are skipped; this relies on the Faction declaration
-		// order.
-		if (fameTarget >= Faction.Lens_Crafting_One)
+		// End and later values are skipped; this relies on the Faction declaration order.
+		if (fameTarget >= Faction.End)
 		{
 			fameTarget = Faction.Hipster;
 		}

@@ -5,7 +5,7 @@ public class DeviceDetector
 {
     static private bool initialized = false;
     static private Platform platform;
-    public enum Platform { Phone, Tablet }
+    public enum Platform { Phone, Tablet, SteamMachine }
 
     /// <summary>
     /// Computed on first access and cached, so later screen changes don't reclassify.

@@ -142,7 +142,7 @@ public class InformationInstance : NotificationInstance
         return instance;
     }
 
-    public IEnumerator PlaySequenceThenDestroyTexture(Transform followPoint)
+    public IEnumerator PlaySequenceThenDestroyTexture(Transform followPoint = null)
     {
         killTextureOnLifetimeEnd = true;
         yield return StartCoroutine(PlaySequence(followPoint));

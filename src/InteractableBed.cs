@@ -1,6 +1,4 @@
 using UnityEngine;
-using Journalism;
-using Journalism.Compatibility;
 using System.Linq;
 using System.Collections.Generic;
 

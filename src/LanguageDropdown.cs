@@ -6,7 +6,7 @@ using System.Linq;
 /// <summary>
 /// Needs a Dropdown on the same object, as GetComponent&lt;Dropdown&gt; below requires.
 /// </summary>
-[RequireComponent(typeof(LanguageDropdown))]
+[RequireComponent(typeof(Dropdown))]
 public class LanguageDropdown : MonoBehaviour
 {
     private void Start()

@@ -3,7 +3,7 @@ using UnityEngine.AI;
 
 /// <summary>
 /// Swaps the avatar model on Awake so the right character exists before Start pushes the movement
-/// state; Femme keeps the model already in the prefab.
+/// state; Passpartout keeps the model already in the prefab.
 /// </summary>
 [RequireComponent(typeof(AgentActionSystem))]
 [AddComponentMenu("Scripts/Character/Main Character Controller")]
@@ -21,7 +21,7 @@ public class MainCharacterController : MonoBehaviour {
     {
         // Only the first Animator found under this object is replaced; its local position and
         // parent are reused for the new model.
-        if (MonoSingleton<AvatarSelection>.Instance.CurrentAvatar != AvatarSelection.Avatar.Femme)
+        if (MonoSingleton<AvatarSelection>.Instance.CurrentAvatar != AvatarSelection.Avatar.Passpartout)
         {
             Animator toBeDestroyed = GetComponentInChildren<Animator>();
 

@@ -67,7 +67,7 @@ public class NotificationInstance : MonoBehaviour
 
     private Vector2 expansionBoxScale;
 
-    public virtual IEnumerator PlaySequence(Transform followPoint)
+    public virtual IEnumerator PlaySequence(Transform followPoint = null)
     {
         yield return null;
     }

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-using MalbersAnimations;
+using UI;
 
 /// <summary>
 /// Panel for naming, trashing, upgrading, flipping, saving and screenshotting one painting; one

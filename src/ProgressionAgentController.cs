@@ -186,7 +186,7 @@ public class ProgressionAgentController : MonoBehaviour {
                         uiStyle.painting = painting.source;
                         uiStyle.isPortrait = painting.isPortrait;
 
-                        if(DeviceDetector.CurrentPlatform == DeviceDetector.PlatformTypes.SteamMachine) {
+                        if(DeviceDetector.CurrentPlatform == DeviceDetector.Platform.SteamMachine) {
                             // On SteamMachine every <size=N> tag is scaled by 1.8 and truncated,
                             // so <size=30> becomes <size=54>.
                             uiStyle.content = System.Text.RegularExpressions.Regex.Replace(speechLine.String, "<size=(\\d+)>", (r) => {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityStandardAssets.Characters.FirstPerson;
 using UnityEngine.AI;
 
 [RequireComponent(typeof(AgentActionSystem))]

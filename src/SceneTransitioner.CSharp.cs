@@ -69,7 +69,7 @@ public class SceneTransitioner : MonoSingleton<SceneTransitioner> {
 
     private IEnumerator LoadUI() {
         ResourceRequest uiResource;
-        if (DeviceDetector.CurrentPlatform == DeviceDetector.Platform.MOBILE) {
+        if (DeviceDetector.CurrentPlatform == DeviceDetector.Platform.Phone) {
             Debug.Log("Loaded mobile canvas");
             uiResource = Resources.LoadAsync<UISystem>("UI/Mobile/Canvas");
         }

@@ -1,6 +1,5 @@
   using System.Collections;
   using System.Collections.Generic;
-  using MalbersAnimations;
   using UnityEngine;
   using UnityEngine.UI;
   public class SpeechBubbleInstance : NotificationInstance

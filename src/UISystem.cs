@@ -25,6 +25,7 @@ public class UISystem : MonoBehaviour
         LOSE_PANEL = 1 << 6,
         CREDITS = 1 << 7,
         PAUSE_PANEL = 1 << 8,
+        OVERLAY = 1 << 9,
         END
     }
 
