@@ -169,6 +169,8 @@ public class AgentSpawner : MonoBehaviour
     private void DayEnd(DayCycleEvent.Context context)
     {
         Debug.Log("DAY ends!");
+        // Customers still in the gallery head home.
+        agentContainer.BroadcastMessage("OnDayOver", SendMessageOptions.DontRequireReceiver);
     }
 
     private IEnumerator CustomerSpawner()

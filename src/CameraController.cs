@@ -95,11 +95,12 @@ public class CameraController : MonoBehaviour {
             Vector3[] rail = railMaker.GetRailPoints(transform.position, destPos);
 
             float totLength = 0;
+            Vector3 previous = rail[0];
             System.Array.ForEach(rail, (x) =>
             {
-                // Sums the lengths of the points as vectors from the origin, not the gaps between
-                // them.
-                totLength += x.magnitude;
+                // Sums the gaps between consecutive points, the length of the rail.
+                totLength += Vector3.Distance(previous, x);
+                previous = x;
             });
             var travelTime = totLength / panSpeed;
 

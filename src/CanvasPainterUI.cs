@@ -54,6 +54,7 @@ public class CanvasPainterUI : MonoBehaviour
   private void OnDoneButtonPressed()
   {
     session.easel.painting.timeSpent += Time.time - openTime;
+    openTime = Time.time;
     // Placement only starts when some frame in the scene is still empty; otherwise pressing Done
     // just adds time.
     if(FindObjectsOfType<InteractablePainting>().Any(x => !((InteractablePainting)x).container.hasPainting))StartCoroutine(PaintingPlacer());
@@ -104,6 +105,7 @@ public class CanvasPainterUI : MonoBehaviour
     var tex2D = painter.GetCanvasCopy();
 
     painting.Finalize(strokes, _colors, tex2D);
+    FindObjectOfType<AgentSpawner>()?.OnFirstPaintingPlaced();
 
     session.onFinished(new InteractableEasel.CompletionResult() { paintingPlacementLocation = snap });
 

@@ -90,9 +90,9 @@ public class ColorEvaluator
     public EvaluationResult EvaluteColors(Color[] colors)
     {
         int colorIslands = 0;
-        // Indexed by palette entry; a region matching no palette colour is given index
-        // colors.Length, one past the end.
-        int[] colorQuantity = new int[colors.Length];
+        // Indexed by palette entry; the last entry, at colors.Length, counts the regions matching no
+        // palette colour.
+        int[] colorQuantity = new int[colors.Length + 1];
         FloodFillArray byIndex = new FloodFillArray();
         int height = sample.colors.Length / sample.width;
 

@@ -84,6 +84,7 @@ public class Door : MonoBehaviour
 
         // Sets the exact end pose, since the last loop frame stops short of a delta of 1.
         doorHinge.transform.localRotation = Quaternion.Euler(0, Mathf.LerpUnclamped(closedAngle, openAngle, openCurve.Evaluate(1)), 0);
+        doorState = 1;
     }
     
     IEnumerator _Close()
@@ -104,5 +105,6 @@ public class Door : MonoBehaviour
 
         // The final angle comes from the curve at 1, which may not be exactly closedAngle.
         doorHinge.transform.localRotation = Quaternion.Euler(0, Mathf.LerpUnclamped(openAngle, closedAngle, closeCurve.Evaluate(1)), 0);
+        doorState = -1;
     }
 }

@@ -153,10 +153,11 @@ public class EconomyOverviewUI : MonoBehaviour
 
 	private void OnCloseButtonPressed()
 	{
-		// A session must be active. onFinished must be non-null, and the session is cleared after
-		// the callback has run.
-		this.session.onFinished();
+		// A session must be active, and onFinished non-null. The session is cleared before the
+		// callback runs, so OnDisable does not finish the same session twice.
+		EconomyOverviewUI.Session localSession = this.session;
 		this.session = null;
+		localSession.onFinished();
 	}
 
 	private void OnClickOutsideUI()

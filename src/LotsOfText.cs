@@ -13,9 +13,9 @@ public class LotsOfText : MonoBehaviour {
 	private Color color;
 
 	void Start() {
-	// Splits the licence text into pages of 16 lines; the captured groups also come back as array
-	// entries.
-	string[] pages = Regex.Split(Resources.Load<TextAsset>("eula").text, "(([^\n]+\n){16})");
+	// Splits the licence text into pages of 16 lines; each captured page comes back as an array
+	// entry, with an empty entry between two pages.
+	string[] pages = Regex.Split(Resources.Load<TextAsset>("eula").text, "((?:[^\n]+\n){16})");
 
 		Transform parent = transform;
 

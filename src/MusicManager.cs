@@ -69,11 +69,11 @@ public class MusicManager : MonoBehaviour
     /// <param name="song">The song to play</param>
     public void PlayMusic(AudioClip song, float volume)
     {
+        // Invoke abort before starting the new song.
+        CurrentMusicAborted.Invoke();
+
         // Start next music.
         StartCoroutine(_PlayMusic(song, volume));
-
-        // Invoke abort before starting the new intro.
-        CurrentMusicAborted.Invoke();
     }
 
     /// <summary>

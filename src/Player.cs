@@ -294,14 +294,14 @@ public class Player : MonoSingleton<Player>
             playerSaveData.money = economy.money;
             playerSaveData.fame = playerData.fame.OrderBy(o => (int)o.Key).Select(s => s.Value.Value).ToArray();
             playerSaveData.CanContinue = true;
-            playerSaveData.sprayToolUnlocked = UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL).painter.IsSprayBrushEnabled;
+            playerSaveData.sprayToolUnlocked = UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter.IsSprayBrushEnabled;
             
-            playerSaveData.lazyToolUnlocked = UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL).painter.IsLazyBrushEnabled;
+            playerSaveData.lazyToolUnlocked = UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter.IsLazyBrushEnabled;
 
             var currentEasel = FindObjectOfType<InteractableEasel>();
             if(currentEasel.painting != null)
             {
-                var cP = UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL).GetComponentInChildren<CanvasPainter>();
+                var cP = UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).GetComponentInChildren<CanvasPainter>(true);
                 var canvasCopy = cP.GetCanvasCopy();
 
                 playerSaveData.easelPainting = new SerializedEaselPainting()
@@ -328,12 +328,13 @@ public class Player : MonoSingleton<Player>
             playerSaveData.Hints = MonoSingleton<ProgressionTutorials>.Instance.HintData;
 
             SaveToDisk();
-            lockRoutine = null;
         }
         catch(System.Exception e)
         {
             Debug.LogWarning(e);
         }
+
+        lockRoutine = null;
 
         IsSaving = false;
     }
@@ -375,11 +376,11 @@ public class Player : MonoSingleton<Player>
 
             if (playerSaveData.sprayToolUnlocked)
             {
-                UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL).painter.EnableSprayTool(false);
+                UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter.EnableSprayTool(false);
             }
 
             if(playerSaveData.lazyToolUnlocked) {
-                UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL).painter.EnableLazyBrushTool(false);
+                UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter.EnableLazyBrushTool(false);
             }
 
 
@@ -387,7 +388,7 @@ public class Player : MonoSingleton<Player>
             {
                 var easelToLoad = FindObjectOfType<InteractableEasel>();
                 easelToLoad.StartNewPainting();
-                var canvasPainter = UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL).GetComponentInChildren<CanvasPainter>();
+                var canvasPainter = UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).GetComponentInChildren<CanvasPainter>(true);
                 Debug.Log("Going for: " + easelToLoad.painting.GetComponent<MeshRenderer>());
                 canvasPainter.NewPainting(easelToLoad.painting.GetComponent<MeshRenderer>(), playerSaveData.easelPainting.GetTexture(), new StrokeRecorder(playerSaveData.easelPainting.strokeRecord));
             }

@@ -165,8 +165,8 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
         // Handles simple strings
         if (field.FieldType.Equals(typeof(string)))
         {
-            // A key missing from the loaded language yields an empty string, not the old value.
-            field.SetValue(o, MonoSingleton<TranslationStore>.Instance[xml]);
+            // A key missing from the loaded language yields an empty string, which keeps the old value.
+            if (MonoSingleton<TranslationStore>.Instance[xml] != string.Empty) field.SetValue(o, MonoSingleton<TranslationStore>.Instance[xml]);
         }
         else if (typeof(ITranslateable).IsAssignableFrom(field.FieldType))
         {
@@ -188,7 +188,7 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
 
                 if (type.Equals(typeof(string)))
                 {
-                    returnArray[i] = MonoSingleton<TranslationStore>.Instance[xmlPart];
+                    returnArray[i] = MonoSingleton<TranslationStore>.Instance[xmlPart] != string.Empty ? MonoSingleton<TranslationStore>.Instance[xmlPart] : items[i];
                 }
                 else if (typeof(ITranslateable).IsAssignableFrom(type))
                 {
@@ -238,7 +238,7 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
         if (field.FieldType.Equals(typeof(string)))
         {
             Debug.Log("xml: "+ xml);
-            field.SetValue(o, MonoSingleton<TranslationStore>.Instance[xml]);
+            if (MonoSingleton<TranslationStore>.Instance[xml] != string.Empty) field.SetValue(o, MonoSingleton<TranslationStore>.Instance[xml]);
         }
         else if (typeof(ITranslateable).IsAssignableFrom(field.FieldType))
         {
@@ -258,7 +258,7 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
 
                 if (type.Equals(typeof(string)))
                 {
-                    returnArray[i] = MonoSingleton<TranslationStore>.Instance[xmlPart];
+                    returnArray[i] = MonoSingleton<TranslationStore>.Instance[xmlPart] != string.Empty ? MonoSingleton<TranslationStore>.Instance[xmlPart] : items[i];
                 }
                 else if (typeof(ITranslateable).IsAssignableFrom(type))
                 {

@@ -172,7 +172,7 @@ public class TwitterIntegration : MonoSingleton<TwitterIntegration>
 		accessTokenResponse.TokenSecret = PlayerPrefs.GetString( PLAYER_PREFS_TWITTER_USER_TOKEN_SECRET );
 
 		// Only sets connected when every value is non-empty.
-		if ( !string.IsNullOrEmpty( accessTokenResponse.Token ) && !string.IsNullOrEmpty( accessTokenResponse.ScreenName ) && !string.IsNullOrEmpty( accessTokenResponse.Token ) && !string.IsNullOrEmpty( accessTokenResponse.TokenSecret ) )
+		if ( !string.IsNullOrEmpty( accessTokenResponse.UserId ) && !string.IsNullOrEmpty( accessTokenResponse.ScreenName ) && !string.IsNullOrEmpty( accessTokenResponse.Token ) && !string.IsNullOrEmpty( accessTokenResponse.TokenSecret ) )
 		{
 			string debugStr = "LoadTwitterUserInfo - succeeded";
 			debugStr += "\n    ScreenName : " + accessTokenResponse.ScreenName;

@@ -73,8 +73,8 @@ public class UIAnimatedSprite : MonoBehaviour
             child = new GameObject("HoverImage").transform;
             child.SetParent(transform);
             child.transform.localScale = Vector3.one;
-            child.GetComponent<RectTransform>().sizeDelta = GetComponent<RectTransform>().sizeDelta;
             hoverImage = child.gameObject.AddComponent<Image>();
+            child.GetComponent<RectTransform>().sizeDelta = GetComponent<RectTransform>().sizeDelta;
             // The hover image must not take raycasts, or it would sit on top and steal the enter
             // and exit events.
             hoverImage.raycastTarget = false;

@@ -180,9 +180,10 @@ public class WinUI : MonoBehaviour
     {
         Style (config);
 
-        // leftButtonSettings is not cleared here, so settings from an earlier double display would
-        // still re-enable the left button in CheckRequirements.
+        // leftButtonSettings is cleared, so settings from an earlier double display do not re-enable
+        // the left button in CheckRequirements.
         leftButton.gameObject.SetActive (false);
+        this.leftButtonSettings = null;
         this.rightButtonSettings = buttonSettings;
 
         rightButton.GetComponentInChildren<Text>().text = rightButtonSettings.text;

@@ -130,21 +130,23 @@ namespace UnityEngine
         /// <summary>A finger on the screen at this point (began, or moved if it was already down).</summary>
         public static void TouchAt(Vector2 position)
         {
-            var phase = touches.Length > 0 ? TouchPhase.Moved : TouchPhase.Began;
+            var phase = touches.Length > 0 && touches[0].phase != TouchPhase.Ended ? TouchPhase.Moved : TouchPhase.Began;
             touches = new[] { new Touch { position = position, phase = phase } };
             mousePosition = position;
             SetButton("Fire1", true);
         }
 
-        /// <summary>The finger is lifted.</summary>
+        /// <summary>The finger is lifted: the touch ends this frame and is gone the next.</summary>
         public static void Release()
         {
-            touches = new Touch[0];
+            touches = touches.Select(t => new Touch { position = t.position, phase = TouchPhase.Ended }).ToArray();
             SetButton("Fire1", false);
         }
 
         internal static void EndOfFrame()
         {
+            touches = touches.Where(t => t.phase != TouchPhase.Ended)
+                .Select(t => new Touch { position = t.position, phase = TouchPhase.Stationary }).ToArray();
             lastButtons.Clear(); lastButtons.UnionWith(buttons);
             lastKeys.Clear(); lastKeys.UnionWith(keys);
             inputString = "";

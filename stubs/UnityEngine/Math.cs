@@ -1,5 +1,6 @@
 // Stand-in for the engine: vector, rotation, colour and random maths, as the engine documents them.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -20,8 +21,9 @@ namespace UnityEngine
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         public static float Min(float a, float b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;
-        public static float Min(params float[] values) { float m = values[0]; foreach (var v in values) m = v < m ? v : m; return m; }
-        public static float Max(params float[] values) { float m = values[0]; foreach (var v in values) m = v > m ? v : m; return m; }
+        // With no values the engine gives 0.
+        public static float Min(params float[] values) => values.Length == 0 ? 0f : values.Min();
+        public static float Max(params float[] values) => values.Length == 0 ? 0f : values.Max();
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0f, 1f);

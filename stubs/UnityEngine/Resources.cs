@@ -102,6 +102,8 @@ namespace UnityEngine
             if (json["tag"] != null) go.tag = (string)json["tag"];
             if (json["layer"] != null) go.layer = LayerMask.NameToLayer((string)json["layer"]);
             if (json["active"] != null && !(bool)json["active"]) go.SetActive(false);
+            if (json["position"] != null) go.transform.localPosition = (Vector3)Serializer.FromJson(json["position"], typeof(Vector3), null);
+            if (json["rotation"] != null) go.transform.localRotation = (Quaternion)Serializer.FromJson(json["rotation"], typeof(Quaternion), null);
             var claimed = new HashSet<Component>();
             foreach (JsonObject data in (JsonArray)json["components"] ?? new JsonArray())
             {
