@@ -38,6 +38,7 @@ public class PaintingTests
         Assert.InRange(painting.timeSpent, 5f, 7f);
         Assert.Equal(painting.timeSpent, painting.score.timeSpent);
         Assert.Equal(painting.timeSpent / 1.5f, painting.score.basePrice, 3);
+        Act.RunUntil(() => Object.FindObjectsOfType<AICustomerController>().Length > 0);
 
         // The painter walks to the frame, then the inspector opens; closing it leaves the easel free.
         Act.RunUntil(() => UISystem.instance.panelStates == UISystem.Panel.PAINTING_INSPECTOR);
