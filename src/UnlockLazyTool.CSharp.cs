@@ -35,9 +35,9 @@ public class UnlockLazyTool : MonoBehaviour
 
         // If the painter does not have the lazy brush yet at start, it is granted at once and the
         // notice shown, whatever the fame is.
-        if (!UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL).painter.IsLazyBrushEnabled) {
+        if (!UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter.IsLazyBrushEnabled) {
             unlocked = true;
-            UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL).painter.EnableLazyBrushTool(true);
+            UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter.EnableLazyBrushTool(true);
             StartCoroutine(Sequence());
         }
     }
@@ -51,7 +51,7 @@ public class UnlockLazyTool : MonoBehaviour
         if (!unlocked && ConditionTrue()) {
             unlocked = true;
             Debug.Log("Unlock!");
-            UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL).painter.EnableLazyBrushTool(true);
+            UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter.EnableLazyBrushTool(true);
             StartCoroutine(Sequence());
         }
     }

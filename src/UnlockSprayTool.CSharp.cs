@@ -41,7 +41,7 @@ public class UnlockSprayTool : MonoBehaviour
         if (!unlocked && ConditionTrue()) {
             unlocked = true;
             Debug.Log("Unlock!");
-            UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL).painter.EnableSprayTool(true);
+            UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter.EnableSprayTool(true);
             StartCoroutine(Sequence());
         }
     }

@@ -1,0 +1,72 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class ProgressionTests
+{
+    [Fact]
+    public void Fame_past_the_goal_brings_the_critic_whose_review_opens_the_next_act() =>
+        Sandbox.Run(Sandbox.NewFolder(), typeof(ProgressionTests), nameof(Critic));
+
+    [Fact]
+    public void In_the_second_act_fame_of_the_fine_art_factions_stops_rising_at_seven_tenths() =>
+        Sandbox.Run(Sandbox.NewFolder(), typeof(ProgressionTests), nameof(Cap));
+
+    [Fact]
+    public void A_fame_hint_is_shown_once() =>
+        Sandbox.Run(Sandbox.NewFolder(), typeof(ProgressionTests), nameof(HintOnce));
+
+    static int Notices(string header) =>
+        Object.FindObjectsOfType<InformationInstance>().Count(n => n.transform.Find("header").GetComponent<Text>().text == header);
+
+    static void Critic()
+    {
+        Act.Open();
+        Game.Build("{ 'name': 'Unlocks', 'components': [ { 'type': 'UnlockSprayTool', 'forFactions': [ 'Punk' ], 'fameToUnlockAt': 0.2 } ] }");
+        CustomerTests.Hang("Frame1/Painting", CustomerTests.Good, Color.red);
+        EngineLoop.Frame(1f / 30f);
+        var painter = UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter;
+
+        Player.Instance.AddFame(AICustomerPersona.Faction.Punk, 0.3f);
+        Assert.True(painter.IsSprayBrushEnabled);
+        Player.Instance.AddFame(AICustomerPersona.Faction.Punk, 0.1f);
+        EngineLoop.Frame(1f / 30f);
+        Assert.Equal(1, Notices("Tool Unlocked"));
+
+        Player.Instance.AddFame(AICustomerPersona.Faction.Punk, 0.3f);
+        Act.RunUntil(() => UISystem.instance.panelStates == UISystem.Panel.WIN_PANEL, 120);
+        var win = UISystem.instance.GetPanel<WinUI>(UISystem.Panel.WIN_PANEL);
+        Assert.Contains(win.transform.Find("content").GetComponent<Text>().text,
+            new[] { "Daring and new. The city will talk about this one.", "I have not seen anything like it." });
+        Assert.Equal("Next act", win.actionButton.GetComponentInChildren<Text>().text);
+
+        win.actionButton.onClick.Invoke();
+        Act.RunUntil(() => SceneManager.GetActiveScene().name == "Act2.1");
+        Game.AssertNoErrors();
+    }
+
+    static void Cap()
+    {
+        Game.Boot();
+        SceneManager.LoadScene("Act2.1");
+        EngineLoop.Frame(1f / 30f);
+        Player.Instance.AddFame(AICustomerPersona.Faction.Designer, 0.8f);
+        Player.Instance.AddFame(AICustomerPersona.Faction.Designer, 0.1f);
+        Player.Instance.AddFame(AICustomerPersona.Faction.Punk, 0.8f);
+        Player.Instance.AddFame(AICustomerPersona.Faction.Punk, 0.1f);
+        Assert.Equal(0.8f, Player.Instance.GetFame(AICustomerPersona.Faction.Designer), 4);
+        Assert.Equal(0.9f, Player.Instance.GetFame(AICustomerPersona.Faction.Punk), 4);
+    }
+
+    static void HintOnce()
+    {
+        Game.Boot();
+        Player.Instance.AddFame(AICustomerPersona.Faction.Mats, 0.35f);
+        Player.Instance.AddFame(AICustomerPersona.Faction.Mats, 0.1f);
+        EngineLoop.Frame(1f / 30f);
+        Assert.Equal(1, Notices("Word gets around"));
+        Assert.True(ProgressionTutorials.Instance.HintData.Single().hasTriggered);
+    }
+}
