@@ -71,15 +71,15 @@ namespace UnityEngine
         /// <summary>PNG rows run top-down, texture rows bottom-up.</summary>
         public byte[] EncodeToPNG()
         {
-            var bgra = new byte[w * h * 4];
+            var rgba = new byte[w * h * 4];
             for (int y = 0; y < h; y++)
                 for (int x = 0; x < w; x++)
                 {
                     var p = pixels[(h - 1 - y) * w + x];
                     int i = (y * w + x) * 4;
-                    bgra[i] = p.b; bgra[i + 1] = p.g; bgra[i + 2] = p.r; bgra[i + 3] = p.a;
+                    rgba[i] = p.r; rgba[i + 1] = p.g; rgba[i + 2] = p.b; rgba[i + 3] = p.a;
                 }
-            return BigGustave.PngBuilder.FromBgra32Pixels(bgra, w, h, true).Save();
+            return BigGustave.PngBuilder.FromBgra32Pixels(rgba, w, h, true).Save();
         }
 
         /// <summary>Replaces size and pixels with the PNG's; false for data that is not a PNG.</summary>

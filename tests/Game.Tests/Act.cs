@@ -42,6 +42,14 @@ public static class Act
     public const string Camera = @"{ 'name': 'Main Camera', 'tag': 'MainCamera', 'position': [0, 12, 0], 'rotation': [90, 0, 0],
       'components': [ { 'type': 'Camera' }, { 'type': 'CameraController', 'panTravelCurve': [[0, 0], [1, 1]] }, { 'type': 'CameraWaver' } ] }";
 
+    /// <summary>The main scene's objects: its camera, and the 3D menu with the camera that shows it.</summary>
+    public static void BuildMain()
+    {
+        Game.Build(Camera);
+        Game.Build("{ 'name': '3DMainMenu', 'components': [ { 'type': 'Canvas' }, { 'type': 'GraphicRaycaster' } ] }");
+        Game.Build("{ 'name': 'UI Camera', 'components': [ { 'type': 'Camera' } ] }").GetComponent<UnityEngine.Camera>().cullingMask = LayerMask.GetMask("3D UI");
+    }
+
     /// <summary>Boots, opens the act scene and builds its objects, then runs until the painter may move.</summary>
     public static void Open(string sceneName = "Act1.1")
     {

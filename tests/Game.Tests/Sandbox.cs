@@ -46,7 +46,9 @@ public static class Sandbox
         protected override Assembly Load(AssemblyName name)
         {
             string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
-            bool shared = name.Name.StartsWith("System") || name.Name.StartsWith("Microsoft") || name.Name.StartsWith("xunit");
+            // The binary formatter keeps a cache of the types it has read, so each run gets its own.
+            bool shared = name.Name.StartsWith("System") && name.Name != "System.Runtime.Serialization.Formatters"
+                || name.Name.StartsWith("Microsoft") || name.Name.StartsWith("xunit");
             return !shared && File.Exists(path) ? LoadFromAssemblyPath(path) : null;
         }
     }
