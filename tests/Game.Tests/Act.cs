@@ -11,8 +11,8 @@ public static class Act
 {
     public const string Objects = @"{ 'name': 'Act',
       'components': [ { 'type': 'ActManager' },
-        { 'type': 'BasicProgressionTracker', 'loseSceneName': 'ActLoseBroke', 'faction1': 'Punk', 'faction2': 'Mats', 'agentName': 'Narcisse', 'fameForProgression': 0.6 },
         { 'type': 'AgentSpawner', 'agentSpawnLocation': '@Spawn', 'playerExpenses': [ { 'name': 'Rent', 'amount': 100 }, { 'name': 'Wine', 'amount': -20 } ] },
+        { 'type': 'BasicProgressionTracker', 'loseSceneName': 'ActLoseBroke', 'faction1': 'Punk', 'faction2': 'Mats', 'agentName': 'Narcisse', 'fameForProgression': 0.6 },
         { 'type': 'PaintingSlotIndexer', 'containers': [ '@Frame1/Painting', '@Frame2/Painting' ] } ],
       'children': [
         { 'name': 'NavPath', 'components': [ { 'type': 'NavPath', 'path': [ '@Door', '@Inside' ] } ],
