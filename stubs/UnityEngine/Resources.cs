@@ -212,8 +212,10 @@ namespace UnityEngine
             }
             if (type == typeof(PrefabAsset))
             {
-                string prefab = Pick(f => f.EndsWith(".prefab"));
-                return Cloner.Build((JsonObject)JsonNode.Parse(File.ReadAllText(prefab)), true, name);
+                // A prefab variant, {"variant": "path"}, is built from the prefab it is based on.
+                var json = (JsonObject)JsonNode.Parse(File.ReadAllText(Pick(f => f.EndsWith(".prefab"))));
+                if (json["variant"] != null) json = (JsonObject)JsonNode.Parse(File.ReadAllText(Path.Combine(root, (string)json["variant"] + ".prefab")));
+                return Cloner.Build(json, true, name);
             }
             if (type == typeof(Texture2D) || type == typeof(Texture) || type == typeof(Sprite))
             {
