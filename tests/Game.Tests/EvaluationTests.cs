@@ -46,7 +46,7 @@ public class EvaluationTests
         var painting = Painting.Create(new Mesh(), new Material(Shader.Find("Standard")));
         painting.timeSpent = 30;
         painting.Finalize(strokes, Palette, picture);
-        Act.RunUntil(() => painting.score.valid);
+        Act.RunUntil(() => painting.score.valid, 600);
         return painting;
     }
 

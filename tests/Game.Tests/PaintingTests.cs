@@ -31,7 +31,7 @@ public class PaintingTests
         EngineLoop.Run(5f);
 
         ui.SendMessage("OnDoneButtonPressed");
-        Act.RunUntil(() => frame1.container.GetPainting()?.score?.valid == true);
+        Act.RunUntil(() => frame1.container.GetPainting()?.score?.valid == true, 600);
         var painting = frame1.container.GetPainting();
         Assert.Null(easel.painting);
         Assert.Equal(2, painting.strokeRecord.CalculateResults().nStrokes);
