@@ -97,14 +97,9 @@ namespace UnityEngine
             if (go.isAsset || Cloner.Cloning) return;
             bool now = go.activeInHierarchy;
             if (now == wasActive) return;
+            if (now) { Awaken(go); return; }
             foreach (var t in Tree(go.transform).ToList())
-            {
-                foreach (var b in t.gameObject.components.OfType<Behaviour>().ToList())
-                {
-                    if (now && t.gameObject.activeInHierarchy) Activate(b);
-                    else if (!now) Deactivate(b);
-                }
-            }
+                foreach (var b in t.gameObject.components.OfType<Behaviour>().ToList()) Deactivate(b);
         }
 
         /// <summary>Brings a freshly cloned or built tree to life.</summary>
@@ -138,16 +133,7 @@ namespace UnityEngine
             {
                 foreach (var t in Tree(go.transform).Reverse().ToList())
                 {
-                    foreach (var c in t.gameObject.components.ToList())
-                    {
-                        if (c is Behaviour b && !t.gameObject.isAsset)
-                        {
-                            if (b.gameObject.activeInHierarchy) Deactivate(b);
-                            if (b.awoken) Messages.Invoke(b, "OnDestroy");
-                        }
-                        if (c is MonoBehaviour mb) Coroutines.StopAll(mb);
-                        c.destroyed = true;
-                    }
+                    foreach (var c in t.gameObject.components.ToList()) TearDown(c);
                     t.gameObject.destroyed = true;
                 }
                 go.transform.DetachFromParent();
@@ -156,16 +142,22 @@ namespace UnityEngine
             else if (obj is Transform tr) DestroyNow(tr.gameObject);
             else if (obj is Component c)
             {
-                if (c is Behaviour b && c.gameObject != null && !c.gameObject.isAsset)
-                {
-                    if (c.gameObject.activeInHierarchy) Deactivate(b);
-                    if (b.awoken) Messages.Invoke(b, "OnDestroy");
-                }
-                if (c is MonoBehaviour mb) Coroutines.StopAll(mb);
-                c.destroyed = true;
+                TearDown(c);
                 c.gameObject?.components.Remove(c);
             }
             else obj.destroyed = true;
+        }
+
+        /// <summary>OnDisable and OnDestroy for a live behaviour, its coroutines stopped, then the component is gone.</summary>
+        static void TearDown(Component c)
+        {
+            if (c is Behaviour b && c.gameObject != null && !c.gameObject.isAsset)
+            {
+                if (c.gameObject.activeInHierarchy) Deactivate(b);
+                if (b.awoken) Messages.Invoke(b, "OnDestroy");
+            }
+            if (c is MonoBehaviour mb) Coroutines.StopAll(mb);
+            c.destroyed = true;
         }
 
         /// <summary>Destroys every object of a scene, as unloading it does.</summary>
