@@ -22,9 +22,7 @@ public class CustomerTests
     public static Painting Hang(string frame, PaintingScore score, Color color)
     {
         var easel = Object.FindObjectOfType<InteractableEasel>();
-        var texture = new Texture2D(8, 8);
-        texture.SetPixels(Enumerable.Repeat(color, 64).ToArray());
-        var painting = Painting.Create(easel.CanvasMesh, easel.CanvasMaterial, texture, score);
+        var painting = Painting.Create(easel.CanvasMesh, easel.CanvasMaterial, EvaluationTests.Picture(8, (x, y) => color), score);
         Act.Find<InteractablePainting>(frame).container.PutPainting(painting);
         return painting;
     }
@@ -41,7 +39,7 @@ public class CustomerTests
     public void The_spawner_keeps_the_number_of_customers_within_its_capacity() =>
         Sandbox.Run(Sandbox.NewFolder(), typeof(CustomerTests), nameof(Capacity));
 
-    static bool Shows(Component bubble, Texture picture) => bubble.GetComponentsInChildren<RawImage>(true).Any(i => i.texture == picture);
+    public static bool Shows(Component bubble, Texture picture) => bubble.GetComponentsInChildren<RawImage>(true).Any(i => i.texture == picture);
 
     static void Visit()
     {

@@ -18,11 +18,7 @@ public class EndGameTests
         Game.Boot();
         var colors = new[] { new Color(1, 0, 0), new Color(0, 1, 0), new Color(0, 0, 1) };
         foreach (var color in colors)
-        {
-            var texture = new Texture2D(4, 4);
-            texture.SetPixels(Enumerable.Repeat(color, 16).ToArray());
-            Player.Instance.AddHistoricalPainting(Painting.Create(new Mesh(), null, texture, new PaintingScore { name = color.ToString(), valid = true }));
-        }
+            Player.Instance.AddHistoricalPainting(Painting.Create(new Mesh(), null, EvaluationTests.Picture(4, (x, y) => color), new PaintingScore { name = color.ToString(), valid = true }));
         SceneManager.LoadScene("ActWin3.1");
         EngineLoop.Frame(1f / 30f);
         Game.Build(Act.Camera);

@@ -20,7 +20,7 @@ public class EvaluationTests
     public void Regions_over_24_samples_are_islands_and_colours_off_the_palette_are_counted_apart() =>
         Sandbox.Run(Sandbox.NewFolder(), typeof(EvaluationTests), nameof(Islands));
 
-    static Texture2D Picture(int size, Func<int, int, Color> pixel)
+    public static Texture2D Picture(int size, Func<int, int, Color> pixel)
     {
         var texture = new Texture2D(size, size);
         for (int y = 0; y < size; y++)

@@ -21,8 +21,6 @@ public class SaleTests
 
     static void Press(Component bid, string button) => bid.transform.Find(button).GetComponent<Button>().onClick.Invoke();
 
-    static bool Shows(Component bubble, Texture picture) => bubble.GetComponentsInChildren<RawImage>(true).Any(i => i.texture == picture);
-
     static void AcceptAndDeny()
     {
         UnityEngine.Random.InitState(3);
@@ -33,16 +31,16 @@ public class SaleTests
         Object.FindObjectOfType<AgentSpawner>().OnFirstPaintingPlaced();
         var economy = Player.Instance.economy;
 
-        Act.RunUntil(() => Object.FindObjectsOfType<BidInstance>().Any(b => Shows(b, kept.source)), 400);
-        Press(Object.FindObjectsOfType<BidInstance>().First(b => Shows(b, kept.source)), "denyButton");
-        Act.RunUntil(() => Object.FindObjectsOfType<BidInstance>().All(b => !Shows(b, kept.source)));
+        Act.RunUntil(() => Object.FindObjectsOfType<BidInstance>().Any(b => CustomerTests.Shows(b, kept.source)), 400);
+        Press(Object.FindObjectsOfType<BidInstance>().First(b => CustomerTests.Shows(b, kept.source)), "denyButton");
+        Act.RunUntil(() => Object.FindObjectsOfType<BidInstance>().All(b => !CustomerTests.Shows(b, kept.source)));
         EngineLoop.Run(3f);
         Assert.True(Act.Find<InteractablePainting>("Frame2/Painting").container.GetPainting() == kept);
         Assert.False(economy.PlayerBudget.budgetItems.ContainsKey("Sales"));
 
         var written = File.GetLastWriteTimeUtc(Player.SaveFilePath);
-        Act.RunUntil(() => Object.FindObjectsOfType<BidInstance>().Any(b => Shows(b, soldSource)), 400);
-        var bid = Object.FindObjectsOfType<BidInstance>().First(b => Shows(b, soldSource));
+        Act.RunUntil(() => Object.FindObjectsOfType<BidInstance>().Any(b => CustomerTests.Shows(b, soldSource)), 400);
+        var bid = Object.FindObjectsOfType<BidInstance>().First(b => CustomerTests.Shows(b, soldSource));
         int amount = bid.bidAmount;
         Press(bid, "acceptButton");
         Act.RunUntil(() => !Act.Find<InteractablePainting>("Frame1/Painting").container.hasPainting);
