@@ -166,7 +166,7 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
         if (field.FieldType.Equals(typeof(string)))
         {
             // A key missing from the loaded language yields an empty string, which keeps the old value.
-            if (MonoSingleton<TranslationStore>.Instance[xml] != string.Empty) field.SetValue(o, MonoSingleton<TranslationStore>.Instance[xml]);
+            field.SetValue(o, TranslationOr(xml, field.GetValue(o)));
         }
         else if (typeof(ITranslateable).IsAssignableFrom(field.FieldType))
         {
@@ -188,7 +188,7 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
 
                 if (type.Equals(typeof(string)))
                 {
-                    returnArray[i] = MonoSingleton<TranslationStore>.Instance[xmlPart] != string.Empty ? MonoSingleton<TranslationStore>.Instance[xmlPart] : items[i];
+                    returnArray[i] = TranslationOr(xmlPart, items[i]);
                 }
                 else if (typeof(ITranslateable).IsAssignableFrom(type))
                 {
@@ -228,6 +228,16 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
     }
 
     /// <summary>
+    /// The translation of the key; the store gives an empty string for a key missing from the loaded
+    /// language, which keeps the current value.
+    /// </summary>
+    static object TranslationOr(string key, object current)
+    {
+        string value = MonoSingleton<TranslationStore>.Instance[key];
+        return value != string.Empty ? value : current;
+    }
+
+    /// <summary>
     /// Same rules as Translate, but the key is already built by the caller, and recursion continues
     /// through nested objects.
     /// </summary>
@@ -238,7 +248,7 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
         if (field.FieldType.Equals(typeof(string)))
         {
             Debug.Log("xml: "+ xml);
-            if (MonoSingleton<TranslationStore>.Instance[xml] != string.Empty) field.SetValue(o, MonoSingleton<TranslationStore>.Instance[xml]);
+            field.SetValue(o, TranslationOr(xml, field.GetValue(o)));
         }
         else if (typeof(ITranslateable).IsAssignableFrom(field.FieldType))
         {
@@ -258,7 +268,7 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
 
                 if (type.Equals(typeof(string)))
                 {
-                    returnArray[i] = MonoSingleton<TranslationStore>.Instance[xmlPart] != string.Empty ? MonoSingleton<TranslationStore>.Instance[xmlPart] : items[i];
+                    returnArray[i] = TranslationOr(xmlPart, items[i]);
                 }
                 else if (typeof(ITranslateable).IsAssignableFrom(type))
                 {
