@@ -162,12 +162,19 @@ namespace UnityEngine
 
         public AudioSource() { lock (all) all.Add(this); }
 
-        public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
-        public float panStereo { get; set; }
-        public float spatialBlend { get; set; }
-        public bool loop { get; set; }
+        [SerializeField] AudioClip m_Clip;
+        [SerializeField] float m_Volume = 1f;
+        [SerializeField] float m_Pitch = 1f;
+        [SerializeField] float m_PanStereo;
+        [SerializeField] float m_SpatialBlend;
+        [SerializeField] bool m_Loop;
+
+        public AudioClip clip { get => m_Clip; set => m_Clip = value; }
+        public float volume { get => m_Volume; set => m_Volume = value; }
+        public float pitch { get => m_Pitch; set => m_Pitch = value; }
+        public float panStereo { get => m_PanStereo; set => m_PanStereo = value; }
+        public float spatialBlend { get => m_SpatialBlend; set => m_SpatialBlend = value; }
+        public bool loop { get => m_Loop; set => m_Loop = value; }
         public bool isPlaying { get; private set; }
         /// <summary>The last clip played as a one-shot, for a test to read.</summary>
         public AudioClip lastOneShot { get; private set; }
@@ -247,11 +254,17 @@ namespace UnityEngine.AI
 
         public NavMeshAgent() { lock (all) all.Add(this); }
 
-        public float speed { get; set; } = 3.5f;
-        public float angularSpeed { get; set; } = 120f;
-        public float radius { get; set; } = 0.5f;
-        public float stoppingDistance { get; set; }
-        public int avoidancePriority { get; set; } = 50;
+        [SerializeField] float m_Speed = 3.5f;
+        [SerializeField] float m_AngularSpeed = 120f;
+        [SerializeField] float m_Radius = 0.5f;
+        [SerializeField] float m_StoppingDistance;
+        [SerializeField] int m_AvoidancePriority = 50;
+
+        public float speed { get => m_Speed; set => m_Speed = value; }
+        public float angularSpeed { get => m_AngularSpeed; set => m_AngularSpeed = value; }
+        public float radius { get => m_Radius; set => m_Radius = value; }
+        public float stoppingDistance { get => m_StoppingDistance; set => m_StoppingDistance = value; }
+        public int avoidancePriority { get => m_AvoidancePriority; set => m_AvoidancePriority = value; }
         public bool pathPending => false;
         public bool hasPath { get; private set; }
         public Vector3 velocity { get; private set; }

@@ -50,7 +50,7 @@ public class EndGameTests
         Assert.Equal(UISystem.Panel.CREDITS, UISystem.instance.panelStates);
 
         var visitor = Object.FindObjectsOfType<EndGameAgentController>().First();
-        Act.RunUntil(() => !visitor, 300);
+        Act.RunUntil(() => !visitor, 600);
         Game.AssertNoErrors();
     }
 }

@@ -14,11 +14,15 @@ public class TransitionTests
         Act.Open();
         var music = MusicManager.instance;
         var curtain = SceneTransitioner.Instance.transform.Find("lCurtain").GetComponent<Animator>();
-        Game.Build("{ 'name': 'Music', 'components': [ { 'type': 'MusicControl', 'song': { 'name': 'Gallery', 'length': 60 }, 'intro': [ { 'length': 3 } ] } ] }");
+        Game.Build("{ 'name': 'Music', 'components': [ { 'type': 'MusicControl', 'song': { 'name': 'Gallery', 'length': 4 }, 'intro': [ { 'length': 3 } ] } ] }");
         Act.RunUntil(() => music.IntroSource.isPlaying);
         Assert.Equal("Gallery", music.MusicSource.clip.name);
         EngineLoop.Run(3.5f);
         Assert.False(music.IntroSource.isPlaying);
+        Assert.True(music.MusicSource.isPlaying);
+        // The song loops past its length, as the prefab's music source sets.
+        Assert.True(music.MusicSource.loop);
+        EngineLoop.Run(5f);
         Assert.True(music.MusicSource.isPlaying);
 
         // A long intro is still playing when the next act starts its own song.
