@@ -28,13 +28,19 @@ public class PaintingTests
         EngineLoop.Frame(1f / 30f);
         Assert.Equal(new Color(0.8f, 0.1f, 0.1f), ui.painter.color.Value);
         Act.Stroke(new Vector2(300, 300), new Vector2(300, 360), new Vector2(300, 420));
+        // With the spray tool unlocked, Tool2 picks it and a stroke sprays with its sounds.
+        ui.painter.EnableSprayTool();
+        Input.SetButton("Tool2", true);
+        EngineLoop.Frame(1f / 30f);
+        Input.SetButton("Tool2", false);
+        Act.Stroke(new Vector2(100, 300), new Vector2(200, 320), new Vector2(260, 340));
         EngineLoop.Run(5f);
 
         ui.SendMessage("OnDoneButtonPressed");
         Act.RunUntil(() => frame1.container.GetPainting()?.score?.valid == true, 600);
         var painting = frame1.container.GetPainting();
         Assert.Null(easel.painting);
-        Assert.Equal(2, painting.strokeRecord.CalculateResults().nStrokes);
+        Assert.Equal(3, painting.strokeRecord.CalculateResults().nStrokes);
         Assert.InRange(painting.timeSpent, 5f, 7f);
         Assert.Equal(painting.timeSpent, painting.score.timeSpent);
         Assert.Equal(painting.timeSpent / 1.5f, painting.score.basePrice, 3);
