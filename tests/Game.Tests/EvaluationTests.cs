@@ -29,7 +29,7 @@ public class EvaluationTests
         return texture;
     }
 
-    static Texture2D RedAndBlue() => Picture(64, (x, y) => x < 32 ? Red : Blue);
+    static Texture2D RedAndBlue() => Picture(512, (x, y) => x < 256 ? Red : Blue);
 
     static void Draw(StrokeRecorder strokes, params Vector3[] points)
     {
@@ -58,17 +58,22 @@ public class EvaluationTests
         Draw(strokes, new Vector3(0, 0), new Vector3(0, 30));
         var first = Evaluate(RedAndBlue(), strokes).score;
         var copy = Evaluate(RedAndBlue(), new StrokeRecorder()).score;
-        var other = Evaluate(Picture(64, (x, y) => y < 16 ? Yellow : Color.white), new StrokeRecorder()).score;
+        var other = Evaluate(Picture(512, (x, y) => y < 128 ? Yellow : Color.white), new StrokeRecorder()).score;
+        var blank = Evaluate(Picture(512, (x, y) => Color.white), new StrokeRecorder()).score;
 
         Assert.Equal(0.02f, first.colorComplexity, 4);
         Assert.Equal(new[] { 0f, 0f, 0.5f, 0f, 0.5f, 0f }, first.colorDominance);
         Assert.Equal(2 / 50f, first.brushStrokes, 4);
         Assert.Equal(35 / 1000f, first.brushLength, 4);
         Assert.Equal(20f, first.basePrice, 3);
+        // Against the shipped histogram of a blank canvas, the first painting is as original as it
+        // differs from white; a blank canvas is not original at all.
+        Assert.Equal(1f, first.originality, 4);
         Assert.Equal(0f, copy.originality);
-        Assert.True(other.originality > 0.3f);
+        Assert.Equal(0.25f, other.originality, 4);
+        Assert.Equal(0f, blank.originality);
         Assert.Equal(new[] { 0.75f, 0f, 0f, 0.25f, 0f, 0f }, other.colorDominance);
-        Assert.Equal(3, Directory.GetFiles(HistogramEvaluator.histSavePath, "*.hist").Length);
+        Assert.Equal(4, Directory.GetFiles(HistogramEvaluator.histSavePath, "*.hist").Length);
 
         Player.Instance.Clear();
         Assert.Empty(Directory.GetFiles(HistogramEvaluator.histSavePath, "*.hist"));
@@ -78,8 +83,8 @@ public class EvaluationTests
     {
         var redAndBlue = HistogramEvaluator.Create(RedAndBlue());
         Assert.Equal(0f, redAndBlue.EvaluateSameness(HistogramEvaluator.Create(RedAndBlue())));
-        var red = HistogramEvaluator.Create(Picture(64, (x, y) => Red));
-        Assert.Equal(1f, red.EvaluateSameness(HistogramEvaluator.Create(Picture(64, (x, y) => Blue))), 4);
+        var red = HistogramEvaluator.Create(Picture(512, (x, y) => Red));
+        Assert.Equal(1f, red.EvaluateSameness(HistogramEvaluator.Create(Picture(512, (x, y) => Blue))), 4);
         Assert.Equal(0.5f, red.EvaluateSameness(redAndBlue), 4);
     }
 
