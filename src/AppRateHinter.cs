@@ -79,7 +79,7 @@ public class AppRateHinter : MonoBehaviour
             InformationInstance.NotificationType.Info,
             notificationSprite,
             () => {
-                Application.OpenURL("market://details?id=com.SelvoVia.Passpartout/");
+                Application.OpenURL("market://details?id=com.SelvoVia.Passpartout");
             });
 
         notificationInstance.autoExpand = true;

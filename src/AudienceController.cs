@@ -87,12 +87,14 @@ public class AudienceController : MonoBehaviour {
 		// Stopping the fade in
 		starting = true;
 
-		// Fading out
-		while(audienceLoopSource.volume > 0)
+		// Fading out, until done or until a fade in clears starting and takes over
+		while(audienceLoopSource.volume > 0 && starting)
 		{
 			audienceLoopSource.volume = Mathf.MoveTowards(audienceLoopSource.volume, 0, fadeSpeed * Time.deltaTime);
 			yield return null;
 		}
+		if(!starting)
+			yield break;
 		audienceLoopSource.volume = 0;
 		// AudienceQuiet becomes true only once the volume reaches 0, so a FadeOut call before then
 		// plays the end sound again.

@@ -311,8 +311,10 @@ public class BasicBrushTool : BrushTool
         Graphics.Blit(copy, canvasTexture);
 
 
-        passparnim.SetFloat("Horizontal", (((current.x) / rect.width) - 0.5f)*2f);
-        passparnim.SetFloat("Vertical", (((current.y) / rect.height) - 0.5f)*2f);
+        // The animator axes follow the canvas orientation, as in DrawLine.
+        bool portrait = passparnim.GetBool("Portrait");
+        passparnim.SetFloat("Horizontal", portrait ? (((current.x) / rect.width) - 0.5f)*2f : (((current.y) / rect.height) - 0.5f)*-2f);
+        passparnim.SetFloat("Vertical", portrait ? (((current.y) / rect.height) - 0.5f)*2f : (((current.x) / rect.width) - 0.5f)*2f);
 
         RenderTexture.ReleaseTemporary(copy);
     }

@@ -180,9 +180,8 @@ public class BidInstance : NotificationInstance
         OnHaggleFail.Invoke();
         GetComponent<Animator>().SetTrigger("Bid_Lowered");
 
-        // The button locks after two failures; the serialized maxHaggles value is not consulted
-        // here.
-        if(nHaggles >= 2f)
+        // The button locks once failures reach the serialized maxHaggles.
+        if(nHaggles >= maxHaggles)
         {
           haggleButton.interactable = false;
         }

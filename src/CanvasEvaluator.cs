@@ -109,12 +109,20 @@ public class CanvasEvaluator: IDisposable
         }
         else
         {
+            HistogramEvaluator[] hists;
             histAccess.WaitOne();
-            string[] phistFiles = Directory.GetFiles(histSavePath, "*.hist");
-            HistogramEvaluator[] hists = phistFiles.Select(HistogramEvaluator.Create)
-                .Concat(defaultPhists.Select(HistogramEvaluator.CreateFromText))
-                .ToArray();
-            histAccess.Release();
+            try
+            {
+                string[] phistFiles = Directory.GetFiles(histSavePath, "*.hist");
+                hists = phistFiles.Select(HistogramEvaluator.Create)
+                    .Concat(defaultPhists.Select(HistogramEvaluator.CreateFromText))
+                    .ToArray();
+            }
+            finally
+            {
+                // Released even when a stored histogram cannot be read, so later evaluations go on.
+                histAccess.Release();
+            }
             // Originality is the lowest sameness score against all other stored and default
             // histograms, skipping one equal to this painting's.
             evalScore.originality = Mathf.Min(
@@ -167,7 +175,7 @@ public class CanvasEvaluator: IDisposable
 
     public void Dispose()
     {
-        // Blocks until evaluation ends.
-        thread.Join();
+        // Blocks until evaluation ends; one made from a stored score has no thread.
+        thread?.Join();
     }
 }

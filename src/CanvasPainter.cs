@@ -60,8 +60,6 @@ public class CanvasPainter : MonoBehaviour
 
         // slider events
         brushSize.AddListener((float f) => { ResizePreview(); }); // automatically update the cursor preview as the user changes brush size
-        // Called once so the cursor preview has a texture before the first size change.
-        ResizePreview();
 
         // tool selction evetns
         paintBrushToggle.onValueChanged.AddListener((bool b) => { if (b) SetTool(paintBrushTool); });
@@ -71,6 +69,9 @@ public class CanvasPainter : MonoBehaviour
         // realize the preview render texture as an actual thing
         int previewSize = 163;
         cursorPreview.texture = new RenderTexture(previewSize, previewSize, 0);
+        // Called once so the cursor preview shows the buffer of the current size before the first
+        // size change.
+        ResizePreview();
 
         // Sends "Construct" to this object and all its children, so child components set
         // themselves up after the cursor buffers, tools and preview exist.
@@ -274,9 +275,9 @@ public class CanvasPainter : MonoBehaviour
     private void ResizePreview()
     {
         // Maps brush size to the buffer index: size 10 gives index 4, a 10x10 texture shown at
-        // 20x20 units. A size below 2 gives index -1 and a size of 164 or more runs past the end,
-        // so the slider must stay in range.
-        cursorPreview.texture = cursorBuffer[(int)brushSize.Value / 2 - 1];
+        // 20x20 units. A size below 2 uses the smallest texture, and a size of 164 or more runs
+        // past the end, so the slider must stay in range.
+        cursorPreview.texture = cursorBuffer[Mathf.Max((int)brushSize.Value / 2 - 1, 0)];
         cursorPreview.rectTransform.sizeDelta = Vector2.one * brushSize.Value * 2;
         UpdateCursorPreview();
     }
@@ -340,6 +341,9 @@ public class CanvasPainter : MonoBehaviour
     public void NewPainting(MeshRenderer worldMesh)
     {
         Debug.Log("Making new painting!");
+        // The textures of the previous painting are no longer shown once Finalize gave it its own.
+        if (renderTex.Value != null) Destroy(renderTex.Value);
+        if (canvasRenderTex != null) Destroy(canvasRenderTex);
         renderTex.Value = new RenderTexture((int)GetComponent<RectTransform>().rect.width, (int)GetComponent<RectTransform>().rect.height, 24, RenderTextureFormat.ARGB32);
         renderTex.Value.wrapMode = TextureWrapMode.Clamp;
         renderTex.Value.anisoLevel = 0;
@@ -360,6 +364,8 @@ public class CanvasPainter : MonoBehaviour
     public void NewPainting(MeshRenderer worldMesh, Texture fromSource, StrokeRecorder strokeRecord)
     {
         Debug.Log("Making new painting!");
+        if (renderTex.Value != null) Destroy(renderTex.Value);
+        if (canvasRenderTex != null) Destroy(canvasRenderTex);
         // Unlike the blank overload, no colour format is given, and canvasRenderTex is left to be
         // created by the first Blit.
         renderTex.Value = new RenderTexture((int)GetComponent<RectTransform>().rect.width, (int)GetComponent<RectTransform>().rect.height, 24);

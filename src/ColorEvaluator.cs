@@ -66,6 +66,7 @@ public class ColorEvaluator
     {
         ColorEvaluator ret = new ColorEvaluator();
         ret.sample = CreateSample(texture, 1);
+        ret.source = texture;
         return ret;
     }
 
@@ -207,11 +208,15 @@ public class ColorEvaluator
         int[] pixels = new int[col];
         Texture2D texture2D = new Texture2D(source.width, source.height);
         var tmp = RenderTexture.active;
-        // Reads a fixed 512x512 area from whichever RenderTexture is currently active.
-        texture2D.ReadPixels(new Rect(0, 0, 512, 512), 0, 0);
+        // The source is copied to a render texture, which is made active so its pixels can be read.
+        RenderTexture copy = RenderTexture.GetTemporary(source.width, source.height, 24);
+        Graphics.Blit(source, copy);
+        RenderTexture.active = copy;
+        texture2D.ReadPixels(new Rect(0, 0, texture2D.width, texture2D.height), 0, 0);
         texture2D.Apply();
 
         RenderTexture.active = tmp;
+        RenderTexture.ReleaseTemporary(copy);
 
         for (int i = 0; i < texture2D.height; i++)
         {
@@ -230,6 +235,7 @@ public class ColorEvaluator
             pixels[i] /= div * div;
         }
 
+        Object.Destroy(texture2D);
         return pixels;
     }
     static RenderTexture CreateLowresTexture(Texture source, PixelationFactor pixelation)

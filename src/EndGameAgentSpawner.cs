@@ -55,6 +55,8 @@ public class EndGameAgentSpawner : MonoBehaviour
                 yield return new WaitForSeconds(UnityEngine.Random.Range(5f, 15f) * agentSpawnInterval);
             }
 
+            // A pass that spawned nobody still waits a frame before the next one.
+            yield return null;
         }
     }
 

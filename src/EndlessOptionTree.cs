@@ -14,7 +14,7 @@ public class EndlessOptionTree : MonoBehaviour
 	/// </summary>
 	private void UpdateInteraction()
 	{
-		EndlessOptionTree.OptionFlags optionFlags = EndlessOptionTree.OptionFlags.CheckedSteam | EndlessOptionTree.OptionFlags.EndlessUnlocked | EndlessOptionTree.OptionFlags.Act1_1 | EndlessOptionTree.OptionFlags.Act2_1 | EndlessOptionTree.OptionFlags.Act2_2 | EndlessOptionTree.OptionFlags.Act3_1 | EndlessOptionTree.OptionFlags.Act3_2 | EndlessOptionTree.OptionFlags.Act3_3 | EndlessOptionTree.OptionFlags.Act3_4;
+		EndlessOptionTree.OptionFlags optionFlags = (EndlessOptionTree.OptionFlags)PlayerPrefs.GetInt("Levels_Unlocked", (int)EndlessOptionTree.DefaultOptionFlags);
 		if ((optionFlags & EndlessOptionTree.OptionFlags.CheckedSteam) != EndlessOptionTree.OptionFlags.CheckedSteam)
 		{
 			optionFlags |= EndlessOptionTree.OptionFlags.CheckedSteam;

@@ -125,4 +125,11 @@ public class FreezeFrameBlurred : MonoBehaviour
 
         CameraController.main.GetComponent<CameraEffects>().enabled = true;
     }
+
+    void OnDestroy()
+    {
+        Destroy(renderTexture);
+        Destroy(imageTexture);
+        Destroy(blurMaterial);
+    }
 }

@@ -16,12 +16,15 @@ public class GraphicalTrip : MonoBehaviour
     {
         c = whiteScreen.color;
         c2 = whiteVignette.color;
-        c.a = 0;
-        c2.a = 0;
+        c.a = 1;
+        c2.a = 1;
         whiteScreen.color = c;
         whiteVignette.color = c2;
+        whiteScreen.canvasRenderer.SetAlpha(0);
+        whiteVignette.canvasRenderer.SetAlpha(0);
 
-        // Both images fade to full opacity over 30 seconds from alpha zero.
+        // Both images fade to full opacity over 30 seconds from alpha zero; the fade works on the
+        // renderer's alpha, so the colours themselves stay opaque.
         whiteScreen.CrossFadeAlpha(1, 30, false);
         whiteVignette.CrossFadeAlpha(1, 30, false);
         

@@ -8,9 +8,9 @@ public class HistogramEvaluator
     private class Histogram
     {
         public HistogramChunk[] chunks;
-        public readonly int bucketsPerChannel;
+        public int bucketsPerChannel;
         public string id = "";
-        public readonly int pixelsInChunk; // current contruct is me being lazy af because this is only meant for square images but whatever
+        public int pixelsInChunk; // current contruct is me being lazy af because this is only meant for square images but whatever
 
         public Histogram(Texture2D texture, int bucketsPerChannel = 8, int splitBy = 16) // splitBy must be power of two
         {

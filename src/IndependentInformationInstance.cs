@@ -7,9 +7,9 @@ public class IndependentInformationInstance : InformationInstance
 
     protected override void Start()
     {
-        // Plays the sequence with no follow point as soon as the instance starts; onComplete is
-        // not called on this path.
-        StartCoroutine(PlaySequence(null));
+        // Plays the sequence with no follow point as soon as the instance starts, then calls
+        // onComplete.
+        StartCoroutine(Sequence());
     }
 
     private IEnumerator Sequence()

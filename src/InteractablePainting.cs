@@ -94,9 +94,11 @@ public class InteractablePainting : AgentInteractable
     protected override void OnAgentInteract(AgentInteractionContext context)
     {
         // Only the player opens the inspector; other agents reach this spot through the easel
-        // hand-off.
+        // hand-off, whose claim on the spot ends here.
         if(context.agent.CompareTag("Player"))
             context.actionQueue.QueueAction(new PlayerInteractionState(context, this));
+        else
+            OnAgentEndInteract();
     }
 
     private class PlayerInteractionState : AgentActionSystem.State

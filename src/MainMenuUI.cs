@@ -98,6 +98,7 @@ public class MainMenuUI : MonoBehaviour
     void OnOptionTreeClosed()
     {
         endlessOptionTree.gameObject.SetActive(false);
+        buttonsPanel.gameObject.SetActive(true);
     }
 
     public void OnConfirmStartButtonCanceled()

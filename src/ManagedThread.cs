@@ -34,5 +34,8 @@ public class ManagedThread : MonoBehaviour
 
         // Invoke callback, registered when task object is created
         onComplete();
+
+        // The host object has done its work.
+        Destroy(gameObject);
     }
 }

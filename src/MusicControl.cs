@@ -9,12 +9,12 @@ public class MusicControl : MonoBehaviour {
     // Use this for initialization
     public void Start()
     {
-        // For the "pi-to" key the inspector clips are ignored, and the clips under
-        // PirateMusic/Loop plus one intro clip are loaded from Resources instead.
+        // For the "pi-to" key the inspector clips are ignored, and the pirate intro clip and the
+        // first clip under PirateMusic/Loop, the song, are loaded from Resources instead.
         if (TranslationStore.Instance.currentKey.Equals("pi-to"))
         {
             Debug.Log("MusicControl: Telling MusicManager to play pirat with intro");
-            MusicManager.instance.PlayMusicWithIntro(Resources.LoadAll<AudioClip>("PirateMusic/Loop"), Resources.Load<AudioClip>("PirateMusic/AffectPirateIntro-001"), musicVolume);
+            MusicManager.instance.PlayMusicWithIntro(new[] { Resources.Load<AudioClip>("PirateMusic/AffectPirateIntro-001") }, Resources.LoadAll<AudioClip>("PirateMusic/Loop")[0], musicVolume);
         }
         else
         {
@@ -50,7 +50,7 @@ public class MusicControl : MonoBehaviour {
         if (TranslationStore.Instance.currentKey.Equals("pi-to"))
         {
             Debug.Log("MusicControl: Telling MusicManager to play pirat with intro");
-            MusicManager.instance.PlayMusicWithIntro(Resources.LoadAll<AudioClip>("PirateMusic/Loop"), Resources.Load<AudioClip>("PirateMusic/AffectPirateIntro-001"), musicVolume);
+            MusicManager.instance.PlayMusicWithIntro(new[] { Resources.Load<AudioClip>("PirateMusic/AffectPirateIntro-001") }, Resources.LoadAll<AudioClip>("PirateMusic/Loop")[0], musicVolume);
         }
     }
 

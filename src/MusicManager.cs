@@ -72,6 +72,10 @@ public class MusicManager : MonoBehaviour
         // Invoke abort before starting the new song.
         CurrentMusicAborted.Invoke();
 
+        // Remove previous abort subscriptions, and stop a music with intro that has yet to start.
+        CurrentMusicAborted.RemoveAllListeners();
+        StopCoroutine(MusicWithIntro);
+
         // Start next music.
         StartCoroutine(_PlayMusic(song, volume));
     }

@@ -120,7 +120,7 @@ public class NotificationInstance : MonoBehaviour
         {
             popupBubble.anchoredPosition = new Vector2(
                 Mathf.Lerp(popupBubble.anchoredPosition.x, -feedDisplayTargetX,
-                (Mathf.Abs(feedDisplayTargetX - popupBubble.anchoredPosition.x) * 0.03f + 5) * Time.deltaTime), 0);
+                (Mathf.Abs(-feedDisplayTargetX - popupBubble.anchoredPosition.x) * 0.03f + 5) * Time.deltaTime), 0);
         }
         radial.fillAmount = (1.0f - delta);
         darkRadial.fillAmount = delta;

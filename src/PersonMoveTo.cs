@@ -17,9 +17,9 @@ public class AgentMoveToState : AgentActionSystem.State
     public override bool LateUpdate(AgentActionSystem.State.Context context)
     {
         // Done once the path is computed, the agent is within stoppingDistance + radius and it has
-        // stopped, or whenever it has no path. For example, 0.5 stopping plus 0.3 radius gives
-        // 0.8.
-        return !(!context.navAgent.pathPending && context.navAgent.remainingDistance <= context.navAgent.stoppingDistance + context.navAgent.radius && context.navAgent.velocity.sqrMagnitude == 0f || !context.navAgent.hasPath);
+        // stopped, or when no path is being computed and it has none. For example, 0.5 stopping
+        // plus 0.3 radius gives 0.8.
+        return !(!context.navAgent.pathPending && context.navAgent.remainingDistance <= context.navAgent.stoppingDistance + context.navAgent.radius && context.navAgent.velocity.sqrMagnitude == 0f || !context.navAgent.pathPending && !context.navAgent.hasPath);
     }
 
     public override void OnEnter(AgentActionSystem.State.Context context)
@@ -102,6 +102,7 @@ public class AgentTurnToMatchRotation : AgentActionSystem.State
 public class AgentCoroutineState : AgentActionSystem.State
 {
     private Coroutine routine;
+    private Coroutine innerRoutine;
     private bool finished;
 
     private System.Func<AgentActionSystem.State.Context, IEnumerator> action;
@@ -124,7 +125,8 @@ public class AgentCoroutineState : AgentActionSystem.State
     private IEnumerator CoroutineHost(AgentActionSystem.State.Context context)
     {
         // Nesting waits for the inner routine to end before flagging completion.
-        yield return context.stateMachine.StartCoroutine(action(context));
+        innerRoutine = context.stateMachine.StartCoroutine(action(context));
+        yield return innerRoutine;
         finished = true;
     }
 
@@ -144,5 +146,7 @@ public class AgentCoroutineState : AgentActionSystem.State
     {
         finished = true;
         context.stateMachine.StopCoroutine(routine);
+        // The inner routine runs on its own, so it is stopped as well.
+        context.stateMachine.StopCoroutine(innerRoutine);
     }
 }

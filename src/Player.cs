@@ -489,7 +489,7 @@ public class Player : MonoSingleton<Player>
 
         try
         {
-            var formatter = new BinaryFormatter();
+            var formatter = new BinaryFormatter() { Binder = new SaveDataBinder() };
             using (var file = new FileStream(SaveFilePath, FileMode.Open))
             {
                 playerSaveData = formatter.Deserialize(file) as SaveData;
@@ -510,5 +510,26 @@ public class Player : MonoSingleton<Player>
     public bool CanContinueGame()
     {
         return playerSaveData.CanContinue;
+    }
+
+    /// <summary>
+    /// Reads back only the types a save is made of; any other type in the file fails the load.
+    /// </summary>
+    class SaveDataBinder : System.Runtime.Serialization.SerializationBinder
+    {
+        static readonly Type[] saveTypes =
+        {
+            typeof(SaveData), typeof(SingleFireNotification), typeof(SerializedEaselPainting), typeof(SerializedStrokeRecord),
+            typeof(SerializedStrokeRecord.SerializedStroke), typeof(SerializedVector), typeof(SerializedPainting), typeof(PaintingScore),
+            typeof(SerializedHistoricalPainting), typeof(SerializedHistoricalPainting.Act)
+        };
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = typeof(SaveData).Assembly.GetType(typeName);
+            if (type == null || !saveTypes.Contains(type.IsArray ? type.GetElementType() : type))
+                throw new System.Runtime.Serialization.SerializationException("Not a type of the save: " + typeName);
+            return type;
+        }
     }
 }

@@ -29,6 +29,7 @@ public class ProgressionAristocratController : MonoBehaviour
 
     private void Start()
     {
+        agentActionSystem = GetComponent<AgentActionSystem>();
     }
 
     private void Update()

@@ -83,13 +83,13 @@ public class ProgressionTutorials : MonoSingleton<ProgressionTutorials>
 
     private void OnEnable()
     {
-        // The listener is added each time the object is enabled, and OnDisable never removes it.
+        // The listener is added each time the object is enabled, and OnDisable removes it.
         Player.Instance.OnFameUpdate.AddListener(CheckFame);
     }
 
     private void OnDisable()
     {
-
+        Player.Instance.OnFameUpdate.RemoveListener(CheckFame);
     }
 
     public void Clear()

@@ -32,11 +32,12 @@ public class SliderExtra : MonoBehaviour
 					Debug.Log(pos.y);
 					Canvas canvas = GetComponentInParent<Canvas>();
 					Debug.Log(pos.y * rect.sizeDelta.y/canvas.scaleFactor);
+					// The local point is relative to the pivot; measured from the lower-left
+					// corner it runs from 0 across the rect.
+					pos -= rect.rect.min;
 					switch (slider.direction)
 					{
 						case Slider.Direction.BottomToTop:
-							// Assumes the local point runs from 0 across the rect, so a pivot that
-							// is not at the lower-left corner shifts the result.
 							slider.value = Mathf.Lerp(slider.minValue, slider.maxValue, pos.y/rect.rect.height);
 							break;
 

@@ -81,7 +81,7 @@
               float delta = this.popupCurve.Evaluate(Mathf.Clamp01((Time.time - this.startTime) / this.popupTime) * (1 - Mathf.Clamp01((Time.time - this.startTime - this.duration + this.popupTime) / this.popupTime)));
               if (this.inWorldLast != this.inWorld)
               {
-                  this.worldBubble.gameObject.SetActive(false);
+                  this.worldBubble.gameObject.SetActive(this.inWorld);
                   this.inWorldLast = this.inWorld;
               }
               this.worldBubble.localScale = new Vector3(delta, delta, 1);

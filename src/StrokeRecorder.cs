@@ -67,7 +67,7 @@ public class StrokeRecorder
                 totalDistance += s.distance;
                 totalTime += s.time;
             }
-            results.velocity = totalDistance / totalTime;
+            results.velocity = totalTime > 0 ? totalDistance / totalTime : 0;
 
             strokes.Sort((x, y) => { return x.distance.CompareTo(y.distance); });
             results.medianLength = (strokes[(strokes.Count - 1) / 2].distance + strokes[Mathf.CeilToInt((strokes.Count - 1) / 2.0f)].distance) / 2.0f;
@@ -178,5 +178,8 @@ public class StrokeRecorder
         };
 
         this.strokes = strokeRecord.strokes.Select((SerializedStrokeRecord.SerializedStroke v) => new StrokeRecorder.Stroke(v.time, v.startTime, v.distance)).ToList();
+        // The stroke in progress is also in the list, so that entry becomes the stroke itself.
+        if (this.stroke != null)
+            this.strokes[this.strokes.FindLastIndex(v => v.startTime == this.stroke.startTime)] = this.stroke;
     }
 }

@@ -176,10 +176,12 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
         else if (typeof(IList).IsAssignableFrom(field.FieldType))
         {
             IList items = field.GetValue(o) as IList;
-            // A new list of the same type and length is built through its int constructor, for
-            // example new string[3] for a three-item array; element type positions keep their
-            // index in the key, as in "key.[2]".
-            IList returnArray = field.FieldType.GetConstructor(new Type[] { typeof(int) }).Invoke(new object[] { items.Count }) as IList;
+            // A new array of the same type and length is built through its int constructor, for
+            // example new string[3] for a three-item array, and a list as a copy of the old one;
+            // element type positions keep their index in the key, as in "key.[2]".
+            IList returnArray = field.FieldType.IsArray
+                ? field.FieldType.GetConstructor(new Type[] { typeof(int) }).Invoke(new object[] { items.Count }) as IList
+                : Activator.CreateInstance(field.FieldType, items) as IList;
 
             for (int i = 0; i < items.Count; i++)
             {
@@ -203,7 +205,7 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
                 }
             }
 
-            // Slots for elements of any other type stay at their default value in the new list.
+            // Slots for elements of any other type stay at their default value in a new array.
             field.SetValue(o, returnArray);
 
         }
@@ -259,7 +261,9 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
         {
             Debug.Log("IS PART");
             IList items = field.GetValue(o) as IList;
-            IList returnArray = field.FieldType.GetConstructor(new Type[] { typeof(int) }).Invoke(new object[] { items.Count }) as IList;
+            IList returnArray = field.FieldType.IsArray
+                ? field.FieldType.GetConstructor(new Type[] { typeof(int) }).Invoke(new object[] { items.Count }) as IList
+                : Activator.CreateInstance(field.FieldType, items) as IList;
 
             for (int i = 0; i < items.Count; i++)
             {

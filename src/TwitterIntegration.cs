@@ -70,7 +70,13 @@ public class TwitterIntegration : MonoSingleton<TwitterIntegration>
     public void SetCode(string code, Twitter.AccessTokenCallback onComplete)
     {
         // Needs GetCode to have finished first, since requestTokenResponse is set only by its
-        // callback; onComplete runs after the internal handler, which stores the login.
+        // callback, and fails otherwise; onComplete runs after the internal handler, which stores
+        // the login.
+        if (requestTokenResponse == null)
+        {
+            onComplete(false, null);
+            return;
+        }
         StartCoroutine(Twitter.API.GetAccessToken(
             consumerKey,
             consumerSecret,

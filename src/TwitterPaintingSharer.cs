@@ -57,10 +57,13 @@ public class TwitterPaintingSharer : MonoBehaviour
             {
                 tex = painting.source;
             }
+            Texture2D source = painting.source;
             MonoSingleton<TwitterIntegration>.Instance.PostTweetWithImage(input.text, tex, success =>
             {
                 // Close comes back whatever the outcome, so a failed post leaves the window open.
                 closeButton.onClick.AddListener(Close);
+                // The turned copy made for a landscape painting is no longer needed.
+                if (tex != source) Destroy(tex);
                 if (success)
                 {
                     Close();    

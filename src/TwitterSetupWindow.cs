@@ -17,12 +17,13 @@ public class TwitterSetupWindow : MonoBehaviour
         applyButton.interactable = !string.IsNullOrEmpty(codeInput.text);
         applyButton.onClick.AddListener(() =>
         {
-            // Close stays off while the code is checked and returns only on failure.
+            // Close stays off while the code is checked and returns whatever the outcome.
             closeButton.onClick.RemoveListener(Close);
             MonoSingleton<TwitterIntegration>.Instance.SetCode(codeInput.text, (success, r) =>
             {
                 if (success)
                 {
+                    closeButton.onClick.AddListener(Close);
                     // Activating the sharer runs its OnEnable, which fills in the post once a
                     // painting is set.
                     sharer.gameObject.SetActive ( true);

@@ -155,10 +155,10 @@ public class UIAnimatedSprite : MonoBehaviour
          * current progress not from beginning.
          */
 
-        float start = Time.time - progress;
+        float start = Time.time - progress * duration;
         int last = -1;
-        // Shifting start back by the saved progress resumes mid-way. With duration 1 and progress
-        // 0.4, the loop starts at 0.4.
+        // Shifting start back by the saved progress resumes mid-way. With duration 2 and progress
+        // 0.4, the loop starts 0.8 seconds in, at 0.4.
         while ((progress = (Time.time - start) / duration) < 1)
         {
             float delta = progress;
@@ -181,11 +181,13 @@ public class UIAnimatedSprite : MonoBehaviour
          * current progress not from beginning.
          */
 
-        float start = Time.time - (1 - progress);
+        // progress stays the shown fraction, falling from 1 to 0, so an interrupted hide resumes
+        // a show from where it is.
+        float start = Time.time - (1 - progress) * duration;
         int last = -1;
-        while ((progress = (Time.time - start) / duration) < 1)
+        while ((progress = 1 - (Time.time - start) / duration) > 0)
         {
-            float delta = progress;
+            float delta = 1 - progress;
             // Evaluating at 1 - delta walks the frames in reverse.
             int current = (int)(playbackCurve.Evaluate(1 - delta) * (animation.Length - 1));
             if (current != last) image.sprite = animation[current];

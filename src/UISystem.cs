@@ -105,12 +105,13 @@ public class UISystem : MonoBehaviour
         // Only bits newly turned on get OnOpen. Panels that were already shown are not re-opened.
         Panel newPanel = panels & ~panelStates;
 
-        panelStates = panels;
-
+        // While pausing is allowed, a pause panel already shown stays shown.
         if (ActManager.inst && ActManager.inst.pausingEnabled)
         {
-            panelStates |= (panelStates & Panel.PAUSE_PANEL);
+            panels |= (panelStates & Panel.PAUSE_PANEL);
         }
+
+        panelStates = panels;
 
         for (int i = 0; i < panelArr.Length; i++)
         {
@@ -263,6 +264,8 @@ public class UISystem : MonoBehaviour
 
     public void ShowPausable(bool pausable)
     {
+        // Cleared first, so that the pause panel kept while pausing is allowed follows this call.
+        panelStates &= ~Panel.PAUSE_PANEL;
         SetPanelsToShow(panelStates | (pausable ? Panel.PAUSE_PANEL : 0));
     }
 }

@@ -47,16 +47,18 @@ public class Ubbidubbify : MonoBehaviour
                 // then edits each quoted string until ")".
                 if (enumerator.Current == '(')
                 {
-                    while(enumerator.MoveNext() && enumerator.Current!=',')
+                    // more turns false at the end of the file, where there is no Current to add.
+                    bool more;
+                    while((more = enumerator.MoveNext()) && enumerator.Current!=',')
                     {
                         parsed += enumerator.Current;
                     }
-                    parsed += enumerator.Current;
-                    while (enumerator.MoveNext() && enumerator.Current != '{')
+                    if (more) parsed += enumerator.Current;
+                    while ((more = enumerator.MoveNext()) && enumerator.Current != '{')
                     {
                         parsed += enumerator.Current;
                     }
-                    parsed += enumerator.Current;
+                    if (more) parsed += enumerator.Current;
                     bool iterate = true;
                     while (iterate && enumerator.MoveNext())
                     {
@@ -113,16 +115,17 @@ public class Ubbidubbify : MonoBehaviour
                 parsed += enumerator.Current;
                 if (enumerator.Current == '(')
                 {
-                    while (enumerator.MoveNext() && enumerator.Current != ',')
+                    bool more;
+                    while ((more = enumerator.MoveNext()) && enumerator.Current != ',')
                     {
                         parsed += enumerator.Current;
                     }
-                    parsed += enumerator.Current;
-                    while (enumerator.MoveNext() && enumerator.Current != '{')
+                    if (more) parsed += enumerator.Current;
+                    while ((more = enumerator.MoveNext()) && enumerator.Current != '{')
                     {
                         parsed += enumerator.Current;
                     }
-                    parsed += enumerator.Current;
+                    if (more) parsed += enumerator.Current;
                     bool iterate = true;
                     while (iterate && enumerator.MoveNext())
                     {
@@ -138,8 +141,7 @@ public class Ubbidubbify : MonoBehaviour
                                 // Waits for the web request before moving on, so strings are
                                 // translated one at a time in file order.
                                 yield return StartCoroutine(Translate(performingBlock));
-                                // If a reply has no match, output keeps the previous string's
-                                // result.
+                                // If a reply has no match, output keeps the string as it was.
                                 parsed += output + '\"';
                                 break;
                             case ')':
@@ -162,6 +164,7 @@ public class Ubbidubbify : MonoBehaviour
 
     IEnumerator Translate(string text)
     {
+        output = text;
         WWWForm form = new WWWForm();
         form.AddField("text", text);
         // Fixed form values sent with the request, kept as given.

@@ -33,9 +33,9 @@ public class UnlockLazyTool : MonoBehaviour
         // not available in endless mode
         if (Player.Instance.IsEndlessMode) return;
 
-        // If the painter does not have the lazy brush yet at start, it is granted at once and the
-        // notice shown, whatever the fame is.
-        if (!UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter.IsLazyBrushEnabled) {
+        // If the painter does not have the lazy brush yet at start but the fame already reaches
+        // the threshold, it is granted at once and the notice shown.
+        if (!UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter.IsLazyBrushEnabled && ConditionTrue()) {
             unlocked = true;
             UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter.EnableLazyBrushTool(true);
             StartCoroutine(Sequence());

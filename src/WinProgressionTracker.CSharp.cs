@@ -85,9 +85,10 @@ public class WinProgressionTracker : ProgressionTracker
         float endTime = startTime + wackynessTime;
         Color col = new Color(1f, 1f, 1f, 0f);
         Bloom bloom = CameraController.main.GetComponent<Bloom>();
-        startBloomIntensity = bloom.bloomIntensity;
+        if (bloom != null)
+            startBloomIntensity = bloom.bloomIntensity;
         ColorCorrectionCurves colorCor = CameraController.main.GetComponent<ColorCorrectionCurves>();
-        float startColorCor = colorCor.saturation;
+        float startColorCor = colorCor != null ? colorCor.saturation : 0f;
 
         AudioTripController audioTripper = UISystem.instance.GetComponentInChildren<AudioTripController>();
 
@@ -111,8 +112,8 @@ public class WinProgressionTracker : ProgressionTracker
             yield return null;
         }
 
-        // The final win needs fame of at least 1. Otherwise the next fame update ends the level,
-        // whatever the fame value is.
+        // The final win needs fame of at least 1. Otherwise the first fame update that brings it
+        // there ends the level.
         if (Player.Instance.GetFame(faction) >= 1f) {
             StartCoroutine(WinSequence());
         }
@@ -122,6 +123,9 @@ public class WinProgressionTracker : ProgressionTracker
     }
 
     private void CheckWon() {
+        if (Player.Instance.GetFame(faction) < 1f)
+            return;
+
         // Removed first so the win sequence starts only once.
         Player.Instance.OnFameUpdate.RemoveListener(CheckWon);
         StartCoroutine(WinSequence());

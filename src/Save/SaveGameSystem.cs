@@ -21,9 +21,9 @@ namespace Save
 	public class PlayerSessionData
 	{
 		/// <summary>
-		/// This is a MonoBehaviour, which JsonUtility cannot deserialize as a field value.
+		/// The player's money, kept as plain data so that it is written and read back.
 		/// </summary>
-		public PlayerEconomy economy;
+		public PlayerData economy;
 		public ActData act;
 	}
 	

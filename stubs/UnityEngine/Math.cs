@@ -21,6 +21,7 @@ namespace UnityEngine
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         public static float Min(float a, float b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;
+        public static int Max(int a, int b) => a > b ? a : b;
         // With no values the engine gives 0.
         public static float Min(params float[] values) => values.Length == 0 ? 0f : values.Min();
         public static float Max(params float[] values) => values.Length == 0 ? 0f : values.Max();

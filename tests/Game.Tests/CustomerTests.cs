@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Linq;
 using System.Reflection;
 using MoonSharp.Interpreter;
@@ -39,6 +40,10 @@ public class CustomerTests
     public void The_spawner_keeps_the_number_of_customers_within_its_capacity() =>
         Sandbox.Run(Sandbox.NewFolder(), typeof(CustomerTests), nameof(Capacity));
 
+    [Fact]
+    public void A_routine_state_stops_when_it_is_left_and_starts_over_when_it_comes_back() =>
+        Sandbox.Run(Sandbox.NewFolder(), typeof(CustomerTests), nameof(Routine));
+
     public static bool Shows(Component bubble, Texture picture) => bubble.GetComponentsInChildren<RawImage>(true).Any(i => i.texture == picture);
 
     static void Visit()
@@ -78,6 +83,30 @@ public class CustomerTests
         Assert.Equal(5.03, script.Call(criterion.Get("valueFunc"), score).Number, 4);
         Assert.True(script.Call(criterion.Get("func"), score).Boolean);
         Assert.False(script.Call(script.Globals.Get("criteria").Table.Get(2).Table.Get("func"), score).Boolean);
+    }
+
+    static IEnumerator Count(int[] frames)
+    {
+        for (frames[0] = 0; ; frames[0]++)
+            yield return null;
+    }
+
+    static void Routine()
+    {
+        Game.Boot();
+        var agent = Game.Build("{ 'name': 'Visitor', 'components': [ { 'type': 'NavMeshAgent' }, { 'type': 'AgentActionSystem' } ] }").GetComponent<AgentActionSystem>();
+        int[] frames = { 0 };
+        agent.PushObjective(new AgentCoroutineState(context => Count(frames)));
+        EngineLoop.Run(1f);
+        // A state on top stops the routine, and once that state is gone the routine runs from its start.
+        agent.PushObjective(new AgentCustomState());
+        EngineLoop.Frame(1f / 30f);
+        int stopped = frames[0];
+        EngineLoop.Run(1f);
+        Assert.Equal(stopped, frames[0]);
+        agent.StopCurrentObjective();
+        EngineLoop.Run(1f);
+        Assert.InRange(frames[0], 25, 31);
     }
 
     static void Capacity()

@@ -29,6 +29,8 @@ public class EndGameTests
               'children': [ { 'name': 'Door', 'position': [0, 0, -6.5] }, { 'name': 'Inside', 'position': [0, 0, -4] } ] },
             { 'name': 'Exit', 'tag': 'Exit', 'position': [0, 0, -6.5], 'components': [ { 'type': 'Exit' } ] },
             { 'name': 'Spawn', 'position': [0, 0, -8] }, " + Frame(1, -3) + ", " + Frame(2, 0) + ", " + Frame(3, 3) + ", " + Frame(4, 6) + " ] }");
+        // A spawn order naming no stored visitor brings nobody and lets the game run on.
+        Game.Build("{ 'name': 'Nobody', 'components': [ { 'type': 'EndGameAgentSpawner', 'agentSpawnLocation': '@', 'agentSpawnOrder': [ 'Nobody' ] } ] }");
         EngineLoop.Frame(1f / 30f);
 
         var frames = Object.FindObjectsOfType<InteractablePainting>();

@@ -32,6 +32,11 @@ public class EndlessTests
         EngineLoop.Frame(1f / 30f);
         var menu = UISystem.instance.GetPanelObject(UISystem.Panel.MAIN_MENU);
         menu.SendMessage("OnEndlessButtonPressed");
+        // Closing the picker brings the main buttons back; on a first play only the first act is open.
+        menu.SendMessage("OnOptionTreeClosed");
+        Assert.True(menu.GetComponent<MainMenuUI>().buttonsPanel.gameObject.activeSelf);
+        menu.SendMessage("OnEndlessButtonPressed");
+        Assert.False(menu.transform.Find("EndlessOptionTree/Act2_1").GetComponent<Button>().interactable);
         menu.transform.Find("EndlessOptionTree/Act1_1").GetComponent<Button>().onClick.Invoke();
         Act.RunUntil(() => SceneManager.GetActiveScene().name == "Act1.1" && Object.FindObjectOfType<InteractableEasel>() != null);
         Assert.True(Player.Instance.IsEndlessMode);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -82,6 +83,9 @@ public class EvaluationTests
     static void Sameness()
     {
         var redAndBlue = HistogramEvaluator.Create(RedAndBlue());
+        // A histogram read back from its file compares as the one it was saved from.
+        var saved = HistogramEvaluator.Create(Directory.GetFiles(HistogramEvaluator.histSavePath, "*.hist").Single());
+        Assert.Equal(0f, saved.EvaluateSameness(redAndBlue));
         Assert.Equal(0f, redAndBlue.EvaluateSameness(HistogramEvaluator.Create(RedAndBlue())));
         var red = HistogramEvaluator.Create(Picture(512, (x, y) => Red));
         Assert.Equal(1f, red.EvaluateSameness(HistogramEvaluator.Create(Picture(512, (x, y) => Blue))), 4);
@@ -96,5 +100,8 @@ public class EvaluationTests
         var result = ColorEvaluator.Create(picture).EvaluteColors(Palette);
         Assert.Equal(2, result.colorIslands);
         Assert.Equal(new[] { 400 - 49 - 1, 49, 0, 0, 0, 1 }, result.colorQuantity);
+
+        // Area counts take every pixel of the picture to its nearest palette colour, green to yellow.
+        Assert.Equal(new[] { 400 - 49 - 1, 49, 0, 1, 0 }, ColorEvaluator.Create(picture).CountColorAreas(Palette));
     }
 }

@@ -122,6 +122,15 @@ public class OptionsTests
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(UISystem.Panel.NONE, UISystem.instance.panelStates);
 
+        // While pausing is allowed the pause panel stays up under the game menu, until it is put away.
+        var pausePanel = UISystem.instance.GetPanelObject(UISystem.Panel.PAUSE_PANEL, false);
+        UISystem.instance.ShowPausable(true);
+        UISystem.instance.SendMessage("OnPauseButtonPressed");
+        Assert.True(pausePanel.activeSelf);
+        menu.SendMessage("OnCloseButtonPressed");
+        UISystem.instance.ShowPausable(false);
+        Assert.False(pausePanel.activeSelf);
+
         UISystem.instance.SendMessage("OnPauseButtonPressed");
         Player.Instance.LockSaving();
         Player.Instance.SaveGame();

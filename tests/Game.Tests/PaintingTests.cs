@@ -27,6 +27,9 @@ public class PaintingTests
         Input.Release();
         EngineLoop.Frame(1f / 30f);
         Assert.Equal(new Color(0.8f, 0.1f, 0.1f), ui.painter.color.Value);
+        // The smallest brush has a cursor preview too.
+        ui.ChangeBrushSize(1f);
+        Assert.Equal(1f, ui.painter.brushSize.Value);
         Act.Stroke(new Vector2(300, 300), new Vector2(300, 360), new Vector2(300, 420));
         // With the spray tool unlocked, Tool2 picks it and a stroke sprays with its sounds.
         ui.painter.EnableSprayTool();

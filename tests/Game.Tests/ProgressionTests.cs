@@ -15,6 +15,10 @@ public class ProgressionTests
         Sandbox.Run(Sandbox.NewFolder(), typeof(ProgressionTests), nameof(Cap));
 
     [Fact]
+    public void In_the_last_act_full_fame_after_the_buildup_wins_it() =>
+        Sandbox.Run(Sandbox.NewFolder(), typeof(ProgressionTests), nameof(Euphoria));
+
+    [Fact]
     public void A_fame_hint_is_shown_once() =>
         Sandbox.Run(Sandbox.NewFolder(), typeof(ProgressionTests), nameof(HintOnce));
 
@@ -24,13 +28,16 @@ public class ProgressionTests
     static void Critic()
     {
         Act.Open();
-        Game.Build("{ 'name': 'Unlocks', 'components': [ { 'type': 'UnlockSprayTool', 'forFactions': [ 'Punk' ], 'fameToUnlockAt': 0.2 } ] }");
+        Game.Build("{ 'name': 'Unlocks', 'components': [ { 'type': 'UnlockSprayTool', 'forFactions': [ 'Punk' ], 'fameToUnlockAt': 0.2 }, " +
+            "{ 'type': 'UnlockLazyTool', 'forFactions': [ 'Punk' ], 'fameToUnlockAt': 0.2 } ] }");
         CustomerTests.Hang("Frame1/Painting", CustomerTests.Good, Color.red);
         EngineLoop.Frame(1f / 30f);
         var painter = UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter;
+        Assert.False(painter.IsLazyBrushEnabled);
 
         Player.Instance.AddFame(AICustomerPersona.Faction.Punk, 0.3f);
         Assert.True(painter.IsSprayBrushEnabled);
+        Assert.True(painter.IsLazyBrushEnabled);
         Player.Instance.AddFame(AICustomerPersona.Faction.Punk, 0.1f);
         EngineLoop.Frame(1f / 30f);
         Assert.Equal(1, Notices("Tool Unlocked"));
@@ -44,6 +51,29 @@ public class ProgressionTests
 
         win.actionButton.onClick.Invoke();
         Act.RunUntil(() => SceneManager.GetActiveScene().name == "Act2.1");
+        Game.AssertNoErrors();
+    }
+
+    static void Euphoria()
+    {
+        Game.Boot();
+        SceneManager.LoadScene("Act3.1");
+        EngineLoop.Frame(1f / 30f);
+        Game.Build(Act.Camera);
+        Game.Build(Act.Objects.Replace("'type': 'BasicProgressionTracker', 'loseSceneName': 'ActLoseBroke', 'faction1': 'Punk', 'faction2': 'Mats', 'agentName': 'Narcisse', 'fameForProgression': 0.6",
+            "'type': 'WinProgressionTracker', 'winLevelName': 'ActWin3.1', 'faction': 'Punk'"));
+        Game.Build(Act.Painter);
+        EngineLoop.Run(3f);
+
+        // The camera has no bloom; the buildup runs without it.
+        Player.Instance.AddFame(AICustomerPersona.Faction.Punk, 0.95f);
+        EngineLoop.Run(25f);
+        Player.Instance.AddFame(AICustomerPersona.Faction.Punk, -0.05f);
+        EngineLoop.Run(5f);
+        Assert.Equal("Act3.1", SceneManager.GetActiveScene().name);
+
+        Player.Instance.AddFame(AICustomerPersona.Faction.Punk, 0.1f);
+        Act.RunUntil(() => SceneManager.GetActiveScene().name == "ActWin3.1");
         Game.AssertNoErrors();
     }
 

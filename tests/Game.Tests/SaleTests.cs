@@ -12,7 +12,7 @@ public class SaleTests
         Sandbox.Run(Sandbox.NewFolder(), typeof(SaleTests), nameof(AcceptAndDeny));
 
     [Fact]
-    public void Haggling_raises_a_bid_on_success_and_cuts_it_on_failure_until_two_failures_lock_it() =>
+    public void Haggling_raises_a_bid_on_success_and_cuts_it_on_failure_until_three_failures_lock_it() =>
         Sandbox.Run(Sandbox.NewFolder(), typeof(SaleTests), nameof(Haggle));
 
     [Fact]
@@ -53,6 +53,12 @@ public class SaleTests
         Assert.Contains(Analytics.Events, e => e.name == "onSoldPainting");
         Assert.True(File.GetLastWriteTimeUtc(Player.SaveFilePath) > written);
         Assert.False(sold);
+
+        // Sales lead to the offer to rate the app, whose link names the app's package.
+        AppRateHinter.Instance.ShowHintNotification();
+        EngineLoop.Frame(1f / 30f);
+        Press(Object.FindObjectsOfType<InformationInstance>().First(n => n.transform.Find("header").GetComponent<Text>().text == "Rate App"), "okButton");
+        Assert.Matches(@"^market://details\?id=[\w.]+$", Application.OpenedUrls.Last());
         Game.AssertNoErrors();
     }
 
@@ -77,7 +83,7 @@ public class SaleTests
             if (bid.nHaggles == failures) { successes++; Assert.True(bid.bidAmount > before); }
             else Assert.InRange(bid.bidAmount, before * 0.7f - 1, before);
         }
-        Assert.Equal(2, bid.nHaggles);
+        Assert.Equal(3, bid.nHaggles);
         Assert.True(successes > 0);
     }
 

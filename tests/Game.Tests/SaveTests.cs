@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -21,6 +23,15 @@ public class SaveTests
         File.WriteAllText(Path.Combine(folder, "save", "savedata.sav"), "not a save");
         Sandbox.Run(folder, typeof(SaveTests), nameof(BootsFresh));
         Sandbox.Run(folder, typeof(SaveTests), nameof(BootsFresh));
+        // A file holding objects of other types than the save's is not read either.
+        Sandbox.Run(folder, typeof(SaveTests), nameof(SaveOtherObjects));
+        Sandbox.Run(folder, typeof(SaveTests), nameof(BootsFresh));
+    }
+
+    static void SaveOtherObjects()
+    {
+        using var file = File.Create(Player.SaveFilePath);
+        new BinaryFormatter().Serialize(file, new List<string> { "not a save" });
     }
 
     static void BuildAct()

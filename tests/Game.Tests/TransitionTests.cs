@@ -44,6 +44,23 @@ public class TransitionTests
         Assert.Equal("Street", music.MusicSource.clip.name);
         Assert.True(music.MusicSource.isPlaying);
         Assert.Equal(SceneTransitioner.Instance.mainShot, UnityEngine.Audio.AudioMixerSnapshot.lastTransitioned);
+
+        // A song asked for while one with an intro has yet to begin is the one that plays.
+        Game.Build("{ 'name': 'Music', 'components': [ { 'type': 'MusicControl', 'song': { 'name': 'Waltz', 'length': 60 }, 'intro': [ { 'length': 40 } ] } ] }");
+        Game.Build("{ 'name': 'Music', 'components': [ { 'type': 'MusicControl', 'song': { 'name': 'Blues', 'length': 60 } } ] }");
+        EngineLoop.Run(10f);
+        Assert.Equal("Blues", music.MusicSource.clip.name);
+        Assert.True(music.MusicSource.isPlaying);
+
+        // The crowd called back while it quiets down comes back to its starting level.
+        var audience = AudienceController.instance;
+        audience.FadeIn();
+        EngineLoop.Run(5f);
+        audience.FadeOut();
+        EngineLoop.Run(0.5f);
+        audience.FadeIn();
+        EngineLoop.Run(5f);
+        Assert.Equal(audience.audienceStartVolume, audience.audienceLoopSource.volume);
         Game.AssertNoErrors();
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -35,6 +36,7 @@ public class TranslationTests
         var spawner = root.GetComponent<AgentSpawner>();
         var title = root.transform.Find("Title").GetComponent<Text>();
         var dropdown = root.GetComponentInChildren<Dropdown>();
+        var listed = root.AddComponent<ListedTexts>();
         Assert.Equal("Economy", Field(spawner, "taxAlertTitle"));
         Assert.Equal("Act I", title.text);
 
@@ -43,6 +45,10 @@ public class TranslationTests
         Assert.Equal("<b>Bills inbound!</b>", Field(spawner, "taxAlertText"));
         Assert.Equal("Loyer", spawner.playerExpenses[0].name);
         Assert.Equal("Acte I", title.text);
+        // Texts in lists, with no key in the language, keep their text.
+        Assert.Equal(new[] { "Rent" }, listed.lines);
+        Assert.Equal(new[] { "Rent" }, listed.nested.lines);
+        Game.AssertNoErrors();
 
         dropdown.value = dropdown.options.FindIndex(o => o.text == "English");
         Assert.Equal("Economy", Field(spawner, "taxAlertTitle"));
@@ -75,5 +81,17 @@ public class TranslationTests
             TranslationStore.GetXmlString(root.transform.Find("Panel/Title"), field, "Menu", "UI"));
         Assert.Equal("<b>Bills inbound!</b>", TranslationStore.Instance["Act1.1.Act.AgentSpawner.taxAlertText"]);
         Assert.Equal("", TranslationStore.Instance["No.Such.Key"]);
+    }
+}
+
+/// <summary>A component whose translatable texts sit in lists, one of them inside a nested object.</summary>
+public class ListedTexts : MonoBehaviour
+{
+    [Translateable] public List<string> lines = new List<string> { "Rent" };
+    [Translateable] public Nested nested = new Nested();
+
+    public class Nested
+    {
+        [Translateable] public List<string> lines = new List<string> { "Rent" };
     }
 }

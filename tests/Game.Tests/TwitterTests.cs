@@ -32,6 +32,14 @@ public class TwitterTests
         windows.Find("Sharer").GetComponent<TwitterPaintingSharer>().SetPainting(painting);
         EngineLoop.Frame(1f / 30f);
 
+        // A code applied before one was asked for is refused, and the window still closes.
+        setup.Find("codeInput").GetComponent<InputField>().text = "1";
+        Press(setup, "applyButton");
+        EngineLoop.Run(0.2f);
+        Press(setup, "closeButton");
+        Assert.False(setup.gameObject.activeSelf);
+        setup.gameObject.SetActive(true);
+
         Press(setup, "getCodeButton");
         EngineLoop.Run(0.2f);
         string pin = Application.OpenedUrls.Last().Split("pin=")[1];
@@ -51,6 +59,10 @@ public class TwitterTests
         Assert.False(setup.gameObject.activeSelf);
         var sharer = windows.Find("Sharer");
         Assert.True(sharer.gameObject.activeSelf);
+        // Opened again, the window still closes.
+        setup.gameObject.SetActive(true);
+        Press(setup, "closeButton");
+        Assert.False(setup.gameObject.activeSelf);
 
         EngineLoop.Frame(1f / 30f);
         Press(sharer, "tweetButton");
