@@ -48,9 +48,18 @@ public class ProgressionTests
         Assert.Contains(win.transform.Find("content").GetComponent<Text>().text,
             new[] { "Daring and new. The city will talk about this one.", "I have not seen anything like it." });
         Assert.Equal("Next act", win.actionButton.GetComponentInChildren<Text>().text);
+        var right = win.actionButton;
 
         win.actionButton.onClick.Invoke();
         Act.RunUntil(() => SceneManager.GetActiveScene().name == "Act2.1");
+
+        // A review with one option after one with two shows only its own button.
+        UISystem.instance.PushPanelState(UISystem.Panel.WIN_PANEL);
+        var stay = new WinUI.ButtonSettings { requirements = () => true, onClick = () => { }, text = "Stay" };
+        win.DisplayDoubleOption(new WinUIConfiguration(), stay, stay);
+        win.DisplaySingleOption(new WinUIConfiguration(), stay);
+        EngineLoop.Frame(1f / 30f);
+        Assert.Same(right, win.actionButton);
         Game.AssertNoErrors();
     }
 

@@ -11,6 +11,7 @@ public class SaveTests
     public void A_saved_act_comes_back_on_continue_and_a_new_game_starts_afresh()
     {
         string folder = Sandbox.NewFolder();
+        Sandbox.Run(folder, typeof(SaveTests), nameof(SaveWithoutEasel));
         Sandbox.Run(folder, typeof(SaveTests), nameof(PlayAndSave));
         Sandbox.Run(folder, typeof(SaveTests), nameof(ContinueThenNewGame));
     }
@@ -38,6 +39,18 @@ public class SaveTests
     {
         Act.Build();
         Game.Build("{ 'name': 'Saver', 'components': [ { 'type': 'SaveOnSceneLoad' } ] }");
+    }
+
+    static void SaveWithoutEasel()
+    {
+        // A save that fails, here with no easel in the scene, does not stop the next one.
+        Game.Boot();
+        Player.Instance.SaveGame();
+        Act.RunUntil(() => !Player.Instance.IsSaving);
+        var written = File.GetLastWriteTimeUtc(Player.SaveFilePath);
+        Act.Build();
+        Player.Instance.SaveGame();
+        Act.RunUntil(() => File.GetLastWriteTimeUtc(Player.SaveFilePath) > written);
     }
 
     static void PlayAndSave()
