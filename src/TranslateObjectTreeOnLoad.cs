@@ -176,12 +176,10 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
         else if (typeof(IList).IsAssignableFrom(field.FieldType))
         {
             IList items = field.GetValue(o) as IList;
-            // A new array of the same type and length is built through its int constructor, for
-            // example new string[3] for a three-item array, and a list as a copy of the old one;
-            // element type positions keep their index in the key, as in "key.[2]".
-            IList returnArray = field.FieldType.IsArray
-                ? field.FieldType.GetConstructor(new Type[] { typeof(int) }).Invoke(new object[] { items.Count }) as IList
-                : Activator.CreateInstance(field.FieldType, items) as IList;
+            // A new array of the same type and length, for example new string[3] for a three-item
+            // array, or a copy of a list; element positions keep their index in the key, as in
+            // "key.[2]".
+            IList returnArray = NewListLike(field.FieldType, items);
 
             for (int i = 0; i < items.Count; i++)
             {
@@ -240,6 +238,17 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
     }
 
     /// <summary>
+    /// A new array of the same type and length, or for a list a copy of it, as the int constructor
+    /// of a list sets only its capacity; the caller fills in the translated elements.
+    /// </summary>
+    static IList NewListLike(Type type, IList items)
+    {
+        return type.IsArray
+            ? type.GetConstructor(new Type[] { typeof(int) }).Invoke(new object[] { items.Count }) as IList
+            : Activator.CreateInstance(type, items) as IList;
+    }
+
+    /// <summary>
     /// Same rules as Translate, but the key is already built by the caller, and recursion continues
     /// through nested objects.
     /// </summary>
@@ -261,9 +270,7 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
         {
             Debug.Log("IS PART");
             IList items = field.GetValue(o) as IList;
-            IList returnArray = field.FieldType.IsArray
-                ? field.FieldType.GetConstructor(new Type[] { typeof(int) }).Invoke(new object[] { items.Count }) as IList
-                : Activator.CreateInstance(field.FieldType, items) as IList;
+            IList returnArray = NewListLike(field.FieldType, items);
 
             for (int i = 0; i < items.Count; i++)
             {
