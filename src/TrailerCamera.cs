@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class TrailerCamera : MonoBehaviour
 {
-    Animator anmtr;
+    Animator animator;
     public GameObject positionIndicator;
     int saveChoice = 0;
 
@@ -14,9 +14,9 @@ public class TrailerCamera : MonoBehaviour
     {
         // Needs a child named "Camera" with an Animator; the enable and disable methods below
         // assume it is child 0.
-        anmtr = transform.Find("Camera").gameObject.GetComponent<Animator>();
-        anmtr.Play("starter");
-        anmtr.SetInteger("Clip", 0);
+        animator = transform.Find("Camera").gameObject.GetComponent<Animator>();
+        animator.Play("starter");
+        animator.SetInteger("Clip", 0);
         CoolCamDisable();
         positionIndicator.SetActive(false);
 
@@ -37,7 +37,7 @@ public class TrailerCamera : MonoBehaviour
     {
         if (Input.GetKey(KeyCode.LeftControl))
         {
-            anmtr.SetBool("Playing", true);
+            animator.SetBool("Playing", true);
             CoolCamEnable();
         }
         else
@@ -54,18 +54,18 @@ public class TrailerCamera : MonoBehaviour
 
         if (Input.GetKeyUp(KeyCode.LeftControl))
         {
-            anmtr.SetBool("Playing", false);
-            anmtr.Play("starter");
+            animator.SetBool("Playing", false);
+            animator.Play("starter");
         }
 
         if (Input.GetKeyUp(KeyCode.RightControl))
         {
             // Transitions come back when Right Ctrl is released.
-            MonoSingleton<SceneTransitioner>.Instance.GetComponent<SceneTransitioner>().enabled = true;
+            MonoSingleton<SceneTransitioner>.Instance.enabled = true;
 
             
             // The chosen clip takes effect on release; 8 and 9 also apply at once.
-            anmtr.SetInteger("Clip", saveChoice);
+            animator.SetInteger("Clip", saveChoice);
             positionIndicator.SetActive(false);
         }
     }
@@ -80,7 +80,7 @@ public class TrailerCamera : MonoBehaviour
 
     void setClip()
     {
-        MonoSingleton<SceneTransitioner>.Instance.GetComponent<SceneTransitioner>().enabled = false;
+        MonoSingleton<SceneTransitioner>.Instance.enabled = false;
         if (Input.GetKeyDown(KeyCode.Keypad0))
         {
             saveChoice = 0;
@@ -115,12 +115,12 @@ public class TrailerCamera : MonoBehaviour
         }
         if (Input.GetKeyDown(KeyCode.Keypad8))
         {
-            anmtr.SetInteger("Clip", 8);
+            animator.SetInteger("Clip", 8);
             saveChoice = 8;
         }
         if (Input.GetKeyDown(KeyCode.Keypad9))
         {
-            anmtr.SetInteger("Clip", 9);
+            animator.SetInteger("Clip", 9);
             saveChoice = 9;
         }
     }
