@@ -20,12 +20,12 @@ public class CameraTravelNodes : MonoBehaviour {
         }
 
         var pois = new List<Vector3>(pointOfInterests);
-        var dists = new List<Vector3>();
-        dists.Add(start);
+        var rail = new List<Vector3>();
+        rail.Add(start);
         var goalSeek = false;
         while(!goalSeek)
         {
-            var head = dists[dists.Count - 1];
+            var head = rail[rail.Count - 1];
 
             pois.Sort((x, y) =>
             {
@@ -42,7 +42,7 @@ public class CameraTravelNodes : MonoBehaviour {
                 goal = (dest - pois[i]).magnitude < (dest - head).magnitude;
                 if(goal)
                 {
-                    dists.Add(pois[i]);
+                    rail.Add(pois[i]);
                     pois.RemoveAt(i);
                 }
             }
@@ -50,8 +50,8 @@ public class CameraTravelNodes : MonoBehaviour {
             goalSeek = !goal;
         }
 
-        dists.Add(dest);
+        rail.Add(dest);
 
-        return dists.ToArray();
+        return rail.ToArray();
     }
 }

@@ -79,31 +79,31 @@ public class IdleSpotSelector : MonoBehaviour
                 } else if (NavMesh.SamplePosition(cell.Value.center, out hit, cell.Value.width * 1.42f, 1 << NavMesh.GetAreaFromName("Walkable"))) {
                     // Children are offset by half the parent width and also have half its width,
                     // so each child's center lands on a corner of the parent.
-                    var cellsLeft = new Cell {
+                    var upperRight = new Cell {
                         center = cell.Value.center + new Vector3(cell.Value.width / 2, 0, cell.Value.height / 2),
                         height = cell.Value.height / 2,
                         width = cell.Value.width / 2,
                     };
-                    var cellsRight = new Cell {
+                    var lowerLeft = new Cell {
                         center = cell.Value.center + new Vector3(-cell.Value.width / 2, 0, -cell.Value.height / 2),
                         height = cell.Value.height / 2,
                         width = cell.Value.width / 2,
                     };
-                    var cellsUp = new Cell {
+                    var upperLeft = new Cell {
                         center = cell.Value.center + new Vector3(-cell.Value.width / 2, 0, cell.Value.height / 2),
                         height = cell.Value.height / 2,
                         width = cell.Value.width / 2,
                     };
-                    var cellsDown = new Cell {
+                    var lowerRight = new Cell {
                         center = cell.Value.center + new Vector3(cell.Value.width / 2, 0, -cell.Value.height / 2),
                         height = cell.Value.height / 2,
                         width = cell.Value.width / 2,
                     };
                     var cells = new Cell[] {
-                    cellsLeft,
-                    cellsRight,
-                    cellsUp,
-                    cellsDown,
+                    upperRight,
+                    lowerLeft,
+                    upperLeft,
+                    lowerRight,
                 };
 
                     cellBuffer.AddRange(cells);

@@ -38,7 +38,7 @@ public class AgentMoveToState : AgentActionSystem.State
 public class AgentTurnToFaceState : AgentActionSystem.State
 {
     public Vector3 target = Vector3.zero;
-    public Transform ttarget = null;
+    public Transform targetTransform = null;
 
     public AgentTurnToFaceState(Vector3 target)
     {
@@ -47,13 +47,13 @@ public class AgentTurnToFaceState : AgentActionSystem.State
 
     public AgentTurnToFaceState(Transform target)
     {
-        this.ttarget = target;
+        this.targetTransform = target;
     }
 
     public override bool Update(AgentActionSystem.State.Context context)
     {
         Transform me = context.navAgent.transform;
-        Vector3 targetPosition = (ttarget != null) ? ttarget.position : target;
+        Vector3 targetPosition = (targetTransform != null) ? targetTransform.position : target;
 
         // Flattened so only yaw changes. A transform target takes priority over the vector.
         targetPosition = Vector3.ProjectOnPlane(targetPosition - me.position, Vector3.up);
@@ -68,7 +68,7 @@ public class AgentTurnToFaceState : AgentActionSystem.State
 public class AgentTurnToMatchRotation : AgentActionSystem.State
 {
     public Quaternion target;
-    public Transform ttarget = null;
+    public Transform targetTransform = null;
 
     public AgentTurnToMatchRotation(Quaternion target)
     {
@@ -79,13 +79,13 @@ public class AgentTurnToMatchRotation : AgentActionSystem.State
 
     public AgentTurnToMatchRotation(Transform target)
     {
-        ttarget = target;
+        targetTransform = target;
     }
 
     public override bool Update(AgentActionSystem.State.Context context)
     {
         Transform me = context.navAgent.transform;
-        Quaternion destination = (ttarget != null) ? ttarget.rotation : target;
+        Quaternion destination = (targetTransform != null) ? targetTransform.rotation : target;
 
         // The speed is 180 + 180·(angle/180)² degrees per second: 360°/s at 180° off, 225°/s at
         // 90° and about 180°/s near the end.
