@@ -76,9 +76,9 @@ public class AICustomerController : MonoBehaviour {
     agentActionSystem.enabled = false;
 
     // The int overload excludes the maximum, so this is 1, 2 or 3.
-    float random1 = Random.Range(1, 4);
-    float random2 = Random.Range(0.1f, 0.8f);
-    float random3 = Random.Range(0.1f, 1.5f);
+    float swayFrequency = Random.Range(1, 4);
+    float swayDepth = Random.Range(0.1f, 0.8f);
+    float swayStrength = Random.Range(0.1f, 1.5f);
     float speed = GetComponent<UnityEngine.AI.NavMeshAgent>().speed;
 
     // Path length from nodes[0] to the end; the first step adds zero. The leg from the current
@@ -111,7 +111,7 @@ public class AICustomerController : MonoBehaviour {
         // sines stay within ±1. It is driven by totElapsed over the whole path, so it does not
         // restart at each node.
         Vector3 target = Vector3.Lerp(lastPath, node.position, elapsed)
-          + Vector3.Cross((node.position - lastPath).normalized, Vector3.up) * Mathf.Sin(Mathf.Sin(Mathf.Sin(totElapsed * random1*Mathf.PI) * random2*Mathf.PI) * random3*Mathf.PI) * 0.13f;
+          + Vector3.Cross((node.position - lastPath).normalized, Vector3.up) * Mathf.Sin(Mathf.Sin(Mathf.Sin(totElapsed * swayFrequency*Mathf.PI) * swayDepth*Mathf.PI) * swayStrength*Mathf.PI) * 0.13f;
         // Facing uses the segment direction with its vertical part removed, keeping the visitor
         // upright.
         transform.rotation = Quaternion.LookRotation((node.position - lastPath - Vector3.Project(node.position - lastPath, Vector3.up)).normalized, Vector3.up);
@@ -137,9 +137,9 @@ public class AICustomerController : MonoBehaviour {
     GetComponent<UnityEngine.AI.NavMeshAgent>().enabled = false;
     GetComponentInChildren<Animator>().SetFloat("Speed", GetComponent<UnityEngine.AI.NavMeshAgent>().speed );
 
-    float random1 = Random.Range(1, 4);
-    float random2 = Random.Range(0.1f, 0.8f);
-    float random3 = Random.Range(0.1f, 1.5f);
+    float swayFrequency = Random.Range(1, 4);
+    float swayDepth = Random.Range(0.1f, 0.8f);
+    float swayStrength = Random.Range(0.1f, 1.5f);
     float speed = GetComponent<UnityEngine.AI.NavMeshAgent>().speed;
 
     float totDist = 0;
@@ -162,7 +162,7 @@ public class AICustomerController : MonoBehaviour {
       while((elapsed = (Time.time - start)*timeScale) < 1f) {
         float totElapsed = (Time.time - epoch) * speed / totDist;
         Vector3 target = Vector3.Lerp(lastPath, node.position, elapsed)
-          + Vector3.Cross((node.position - lastPath).normalized, Vector3.up) * Mathf.Sin(Mathf.Sin(Mathf.Sin(totElapsed * random1*Mathf.PI) * random2*Mathf.PI) * random3*Mathf.PI) * 0.13f;
+          + Vector3.Cross((node.position - lastPath).normalized, Vector3.up) * Mathf.Sin(Mathf.Sin(Mathf.Sin(totElapsed * swayFrequency*Mathf.PI) * swayDepth*Mathf.PI) * swayStrength*Mathf.PI) * 0.13f;
         transform.rotation =Quaternion.LookRotation((node.position - lastPath - Vector3.Project(node.position - lastPath, Vector3.up)).normalized, Vector3.up);
         GetComponent<UnityEngine.AI.NavMeshAgent>().Warp(target);
 

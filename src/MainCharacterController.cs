@@ -210,7 +210,7 @@ public class MainCharacterController : MonoBehaviour {
                         }
                     }
                 }
-                else if ((interactable) == null && (currentlySelected != null))
+                else if (interactable == null && currentlySelected != null)
                 {
                     currentlySelected.OnSelectEnd();
                     currentlySelected = null;
