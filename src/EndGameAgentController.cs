@@ -92,12 +92,12 @@ public class EndGameAgentController : MonoBehaviour
 
                                                             onLeave = new Command()
                                                             {
-                                                                func = (c, oj) =>
+                                                                func = (c, o) =>
                                                                 {
                                                                     interactable.isLocked = false;
                                                                 }
                                                             },
-                                                            onLateUpdate = new CommandB() { func = (c, oj) => false }
+                                                            onLateUpdate = new CommandB() { func = (c, o) => false }
                                                         },
                                                         new AgentMoveToState(spotSelector.GetSpot()),
                                                     }
@@ -254,11 +254,11 @@ public class EndGameAgentController : MonoBehaviour
         }
 
         float epoch = Time.time;
-        Vector3 last2 = transform.position;
-        foreach (Transform transform in nodes)
+        Vector3 lastPath = transform.position;
+        foreach (Transform node in nodes)
         {
 
-            float dist = Vector3.Distance(last2, transform.position);
+            float dist = Vector3.Distance(lastPath, node.position);
             // Turns seconds into 0..1 progress for this segment, e.g. speed 2 over a 4 unit
             // segment gives 0.5 per second, so 2 seconds.
             float timeScale = speed / dist;
@@ -271,16 +271,16 @@ public class EndGameAgentController : MonoBehaviour
                 float totElapsed = (Time.time - epoch) * speed / totDist;
                 // Sideways sway perpendicular to the segment, at most 0.13 units from the straight
                 // line, from nested sines of the overall progress.
-                Vector3 target = Vector3.Lerp(last2, transform.position, elapsed) + Vector3.Cross((transform.position - last2).normalized, Vector3.up) * Mathf.Sin(Mathf.Sin(Mathf.Sin(totElapsed * swayFrequency * Mathf.PI) * swayDepth * Mathf.PI) * swayStrength * Mathf.PI) * 0.13f;
+                Vector3 target = Vector3.Lerp(lastPath, node.position, elapsed) + Vector3.Cross((node.position - lastPath).normalized, Vector3.up) * Mathf.Sin(Mathf.Sin(Mathf.Sin(totElapsed * swayFrequency * Mathf.PI) * swayDepth * Mathf.PI) * swayStrength * Mathf.PI) * 0.13f;
 
                 // Faces along the segment with its vertical part removed, so the agent stays
                 // upright on slopes.
-                this.transform.rotation = Quaternion.LookRotation((transform.position - last2 - Vector3.Project(transform.position - last2, Vector3.up)).normalized, Vector3.up);
-                this.transform.position = target;
+                transform.rotation = Quaternion.LookRotation((node.position - lastPath - Vector3.Project(node.position - lastPath, Vector3.up)).normalized, Vector3.up);
+                transform.position = target;
                 yield return null;
 
             }
-            last2 = transform.position;
+            lastPath = node.position;
         }
 
         agentActionSystem.enabled = true;
@@ -320,11 +320,11 @@ public class EndGameAgentController : MonoBehaviour
         }
 
         float epoch = Time.time;
-        Vector3 last2 = transform.position;
-        foreach (Transform transform in nodes)
+        Vector3 lastPath = transform.position;
+        foreach (Transform node in nodes)
         {
 
-            float dist = Vector3.Distance(last2, transform.position);
+            float dist = Vector3.Distance(lastPath, node.position);
             float timeScale = speed / dist;
             float start = Time.time;
             float elapsed = 0f;
@@ -333,14 +333,14 @@ public class EndGameAgentController : MonoBehaviour
             {
 
                 float totElapsed = (Time.time - epoch) * speed / totDist;
-                Vector3 target = Vector3.Lerp(last2, transform.position, elapsed) + Vector3.Cross((transform.position - last2).normalized, Vector3.up) * Mathf.Sin(Mathf.Sin(Mathf.Sin(totElapsed * swayFrequency * Mathf.PI) * swayDepth * Mathf.PI) * swayStrength * Mathf.PI) * 0.13f;
+                Vector3 target = Vector3.Lerp(lastPath, node.position, elapsed) + Vector3.Cross((node.position - lastPath).normalized, Vector3.up) * Mathf.Sin(Mathf.Sin(Mathf.Sin(totElapsed * swayFrequency * Mathf.PI) * swayDepth * Mathf.PI) * swayStrength * Mathf.PI) * 0.13f;
 
-                this.transform.rotation = Quaternion.LookRotation((transform.position - last2 - Vector3.Project(transform.position - last2, Vector3.up)).normalized, Vector3.up);
-                this.transform.position = target;
+                transform.rotation = Quaternion.LookRotation((node.position - lastPath - Vector3.Project(node.position - lastPath, Vector3.up)).normalized, Vector3.up);
+                transform.position = target;
                 yield return null;
 
             }
-            last2 = transform.position;
+            lastPath = node.position;
         }
 
         // The NavMeshAgent stays disabled; the agent is destroyed right after this.

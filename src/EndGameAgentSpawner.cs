@@ -71,7 +71,7 @@ public class EndGameAgentSpawner : MonoBehaviour
         // controller is added.
         if (o.GetComponent<IdleSpotSelector>() == null)
             o.AddComponent<IdleSpotSelector>();
-        EndGameAgentController controller = o.gameObject.AddComponent<EndGameAgentController>();
+        EndGameAgentController controller = o.AddComponent<EndGameAgentController>();
 
 
 

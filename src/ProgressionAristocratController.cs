@@ -80,9 +80,9 @@ public class ProgressionAristocratController : MonoBehaviour
 
         // Random rates for the nested sine sway, so each walk wobbles differently; the int
         // overload gives 1 to 3.
-        var func0Speed = Random.Range(1, 4);
-        var func1Speed = Random.Range(0.1f, 0.8f);
-        var func2Speed = Random.Range(0.1f, 1.5f);
+        var swayFrequency = Random.Range(1, 4);
+        var swayDepth = Random.Range(0.1f, 0.8f);
+        var swayStrength = Random.Range(0.1f, 1.5f);
 
         // Figure total distance
         var speed = GetComponent<NavMeshAgent>().speed;
@@ -102,10 +102,10 @@ public class ProgressionAristocratController : MonoBehaviour
 
         var epoch = Time.time;
 
-        var last2 = transform.position;
+        var lastPath = transform.position;
         foreach (var node in nodes)
         {
-            var dist = Vector3.Distance(last2, node.position);
+            var dist = Vector3.Distance(lastPath, node.position);
             // Scales time so elapsed goes 0 to 1 over one segment at agent speed, e.g. speed 2
             // over a 4 unit segment takes 2 seconds. A zero-length segment gives infinity and
             // skips at once.
@@ -118,15 +118,15 @@ public class ProgressionAristocratController : MonoBehaviour
                 var totElapsed = (Time.time - epoch) * speed / totDist;
                 // Sideways offset perpendicular to the segment, at most 0.13 units since the
                 // nested sines stay within -1..1.
-                var target = Vector3.Lerp(last2, node.position, elapsed) + Vector3.Cross((node.position - last2).normalized, Vector3.up) * Mathf.Sin(Mathf.Sin(Mathf.Sin(totElapsed * func0Speed * Mathf.PI) * func1Speed * Mathf.PI) * func2Speed * Mathf.PI) * .13f;
+                var target = Vector3.Lerp(lastPath, node.position, elapsed) + Vector3.Cross((node.position - lastPath).normalized, Vector3.up) * Mathf.Sin(Mathf.Sin(Mathf.Sin(totElapsed * swayFrequency * Mathf.PI) * swayDepth * Mathf.PI) * swayStrength * Mathf.PI) * .13f;
                 // Faces along the segment with its vertical part removed, so the critic never
                 // pitches up or down.
-                transform.rotation = Quaternion.LookRotation((node.position - last2 - Vector3.Project(node.position - last2, Vector3.up)).normalized, Vector3.up);
+                transform.rotation = Quaternion.LookRotation((node.position - lastPath - Vector3.Project(node.position - lastPath, Vector3.up)).normalized, Vector3.up);
                 transform.position = target;
                 yield return null;
             }
 
-            last2 = node.position;
+            lastPath = node.position;
         }
         agentActionSystem.enabled = true;
         GetComponent<NavMeshAgent>().enabled = true;
@@ -151,9 +151,9 @@ public class ProgressionAristocratController : MonoBehaviour
 
         GetComponentInChildren<Animator>().SetFloat("Speed", GetComponent<NavMeshAgent>().speed);
 
-        var func0Speed = Random.Range(1, 4);
-        var func1Speed = Random.Range(0.1f, 0.8f);
-        var func2Speed = Random.Range(0.1f, 1.5f);
+        var swayFrequency = Random.Range(1, 4);
+        var swayDepth = Random.Range(0.1f, 0.8f);
+        var swayStrength = Random.Range(0.1f, 1.5f);
 
         // Figure total distance
         var speed = GetComponent<NavMeshAgent>().speed;
@@ -171,22 +171,22 @@ public class ProgressionAristocratController : MonoBehaviour
 
         var epoch = Time.time;
 
-        var last2 = transform.position;
+        var lastPath = transform.position;
         foreach (var node in nodes)
         {
-            var dist = Vector3.Distance(last2, node.position);
+            var dist = Vector3.Distance(lastPath, node.position);
             var timeScale = speed / dist;
             var start = Time.time;
             for (var elapsed = (Time.time - start) * timeScale; elapsed < 1; elapsed = (Time.time - start) * timeScale)
             {
                 var totElapsed = (Time.time - epoch) * speed / totDist;
-                var target = Vector3.Lerp(last2, node.position, elapsed) + Vector3.Cross((node.position - last2).normalized, Vector3.up) * Mathf.Sin(Mathf.Sin(Mathf.Sin(totElapsed * func0Speed * Mathf.PI) * func1Speed * Mathf.PI) * func2Speed * Mathf.PI) * .13f;
-                transform.rotation = Quaternion.LookRotation((node.position - last2 - Vector3.Project(node.position - last2, Vector3.up)).normalized, Vector3.up);
+                var target = Vector3.Lerp(lastPath, node.position, elapsed) + Vector3.Cross((node.position - lastPath).normalized, Vector3.up) * Mathf.Sin(Mathf.Sin(Mathf.Sin(totElapsed * swayFrequency * Mathf.PI) * swayDepth * Mathf.PI) * swayStrength * Mathf.PI) * .13f;
+                transform.rotation = Quaternion.LookRotation((node.position - lastPath - Vector3.Project(node.position - lastPath, Vector3.up)).normalized, Vector3.up);
                 transform.position = target;
                 yield return null;
             }
 
-            last2 = node.position;
+            lastPath = node.position;
         }
         agentActionSystem.enabled = true;
         GetComponent<AgentAnimator>().enabled = true;
