@@ -12,26 +12,26 @@ public class EndGamePaintingFiller : MonoBehaviour
     {
         // Gives each painting slot one past painting in random order; pairing stops when either
         // list runs out.
-        var dis = FindObjectsOfType<InteractablePainting>();
+        var slots = FindObjectsOfType<InteractablePainting>();
 
         var paints = MonoSingleton<Player>.Instance.GetHistoricalPaintings().OrderBy(v => UnityEngine.Random.Range(0, 1.0f));
 
         var paintIt = paints.GetEnumerator();
-        var dIt = ((System.Collections.IEnumerable)dis).GetEnumerator();
-        while (paintIt.MoveNext() && dIt.MoveNext())
+        var slotIt = slots.GetEnumerator();
+        while (paintIt.MoveNext() && slotIt.MoveNext())
         {
-            var interaction = dIt.Current as InteractablePainting;
-            var band = paintIt.Current;
-            Debug.Log("Adding " + band.score.name);
-            Painting p = Painting.Create(paintingMesh, paintingMaterial, band.GetTexture(), band.score);
-            p.isPortrait = !band.isLandscape;
+            var interaction = slotIt.Current as InteractablePainting;
+            var pastPainting = paintIt.Current;
+            Debug.Log("Adding " + pastPainting.score.name);
+            Painting p = Painting.Create(paintingMesh, paintingMaterial, pastPainting.GetTexture(), pastPainting.score);
+            p.isPortrait = !pastPainting.isLandscape;
             interaction.container.PutPainting(p);
         }
 
         // Slots left without a painting are locked so visitors never walk up to an empty frame.
-        while (dIt.MoveNext())
+        while (slotIt.MoveNext())
         {
-            (dIt.Current as InteractablePainting).isLocked = true;
+            (slotIt.Current as InteractablePainting).isLocked = true;
         }
     }
     void Update()

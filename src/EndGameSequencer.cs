@@ -41,18 +41,18 @@ public class EndGameSequencer : MonoBehaviour
         EndlessOptionTree.UnlockAct(gameObject.scene.name);
 
         var steam = MonoSingleton<Player>.Instance.steam;
-        bool achieveAct1;
-        bool achieveAct2;
-        bool achieveAct3;
-        bool achieveAct4;
+        bool completedAct3_1;
+        bool completedAct3_2;
+        bool completedAct3_3;
+        bool completedAct3_4;
         // Needs every lookup to succeed; if any fails, nothing is granted.
         if(
-            steam.GetUserAchievement(SteamIntegration.Achivement.CompleteAct3_1, out achieveAct1) &&
-            steam.GetUserAchievement(SteamIntegration.Achivement.CompleteAct3_2, out achieveAct2) &&
-            steam.GetUserAchievement(SteamIntegration.Achivement.CompleteAct3_3, out achieveAct3) &&
-            steam.GetUserAchievement(SteamIntegration.Achivement.CompleteAct3_4, out achieveAct4))
+            steam.GetUserAchievement(SteamIntegration.Achivement.CompleteAct3_1, out completedAct3_1) &&
+            steam.GetUserAchievement(SteamIntegration.Achivement.CompleteAct3_2, out completedAct3_2) &&
+            steam.GetUserAchievement(SteamIntegration.Achivement.CompleteAct3_3, out completedAct3_3) &&
+            steam.GetUserAchievement(SteamIntegration.Achivement.CompleteAct3_4, out completedAct3_4))
         {
-            if(achieveAct1 && achieveAct2 && achieveAct3 && achieveAct4)
+            if(completedAct3_1 && completedAct3_2 && completedAct3_3 && completedAct3_4)
             {
                 steam.SetUserAchievement(SteamIntegration.Achivement.DiscoverAllEndings);
             }
