@@ -14,7 +14,7 @@ public class EndlessOptionTree : MonoBehaviour
 	/// </summary>
 	private void UpdateInteraction()
 	{
-		EndlessOptionTree.OptionFlags optionFlags = (EndlessOptionTree.OptionFlags)PlayerPrefs.GetInt("Levels_Unlocked", (int)EndlessOptionTree.DefaultOptionFlags);
+		EndlessOptionTree.OptionFlags optionFlags = (EndlessOptionTree.OptionFlags)PlayerPrefs.GetInt(PrefsString, (int)EndlessOptionTree.DefaultOptionFlags);
 		if ((optionFlags & EndlessOptionTree.OptionFlags.CheckedSteam) != EndlessOptionTree.OptionFlags.CheckedSteam)
 		{
 			optionFlags |= EndlessOptionTree.OptionFlags.CheckedSteam;
@@ -38,7 +38,7 @@ public class EndlessOptionTree : MonoBehaviour
 				}
 			}
 			// The result is written under the same key that UnlockAct and Start use.
-			PlayerPrefs.SetInt("Levels_Unlocked", (int)optionFlags);
+			PlayerPrefs.SetInt(PrefsString, (int)optionFlags);
 			PlayerPrefs.Save();
 		}
 		this.Act1_1.interactable = ((optionFlags & EndlessOptionTree.OptionFlags.Act1_1) == EndlessOptionTree.OptionFlags.Act1_1);
@@ -81,9 +81,8 @@ public class EndlessOptionTree : MonoBehaviour
 		{
 			this.OnOptionSelected.Invoke("Act3.4");
 		});
-		// The default 18 is EndlessUnlocked (2) plus Act1_1 (16), so on a fresh install the toggle
-		// is shown.
-		this.Toggle.gameObject.SetActive((PlayerPrefs.GetInt("Levels_Unlocked", 18) & 2) == 2);
+		// The default flags hold EndlessUnlocked, so on a fresh install the toggle is shown.
+		this.Toggle.gameObject.SetActive(((OptionFlags)PlayerPrefs.GetInt(PrefsString, (int)DefaultOptionFlags) & OptionFlags.EndlessUnlocked) == OptionFlags.EndlessUnlocked);
 		// The tree starts hidden once its listeners are attached. OnEnable refreshes the buttons
 		// each time it is shown.
 		base.gameObject.SetActive(false);
@@ -98,34 +97,32 @@ public class EndlessOptionTree : MonoBehaviour
 		switch (sceneName)
 		{
 		case "Act1.1":
-			// The bit values are the same as OptionFlags, and the default 18 matches
-			// DefaultOptionFlags.
-			PlayerPrefs.SetInt("Levels_Unlocked", PlayerPrefs.GetInt("Levels_Unlocked", 18) | 16);
+			PlayerPrefs.SetInt(PrefsString, PlayerPrefs.GetInt(PrefsString, (int)DefaultOptionFlags) | (int)OptionFlags.Act1_1);
 			break;
 		case "Act2.1":
-			PlayerPrefs.SetInt("Levels_Unlocked", PlayerPrefs.GetInt("Levels_Unlocked", 18) | 32);
+			PlayerPrefs.SetInt(PrefsString, PlayerPrefs.GetInt(PrefsString, (int)DefaultOptionFlags) | (int)OptionFlags.Act2_1);
 			break;
 		case "Act2.2":
-			PlayerPrefs.SetInt("Levels_Unlocked", PlayerPrefs.GetInt("Levels_Unlocked", 18) | 64);
+			PlayerPrefs.SetInt(PrefsString, PlayerPrefs.GetInt(PrefsString, (int)DefaultOptionFlags) | (int)OptionFlags.Act2_2);
 			break;
 		case "Act3.1":
-			PlayerPrefs.SetInt("Levels_Unlocked", PlayerPrefs.GetInt("Levels_Unlocked", 18) | 128);
+			PlayerPrefs.SetInt(PrefsString, PlayerPrefs.GetInt(PrefsString, (int)DefaultOptionFlags) | (int)OptionFlags.Act3_1);
 			break;
 		case "Act3.2":
-			PlayerPrefs.SetInt("Levels_Unlocked", PlayerPrefs.GetInt("Levels_Unlocked", 18) | 256);
+			PlayerPrefs.SetInt(PrefsString, PlayerPrefs.GetInt(PrefsString, (int)DefaultOptionFlags) | (int)OptionFlags.Act3_2);
 			break;
 		case "Act3.3":
-			PlayerPrefs.SetInt("Levels_Unlocked", PlayerPrefs.GetInt("Levels_Unlocked", 18) | 512);
+			PlayerPrefs.SetInt(PrefsString, PlayerPrefs.GetInt(PrefsString, (int)DefaultOptionFlags) | (int)OptionFlags.Act3_3);
 			break;
 		case "Act3.4":
-			PlayerPrefs.SetInt("Levels_Unlocked", PlayerPrefs.GetInt("Levels_Unlocked", 18) | 1024);
+			PlayerPrefs.SetInt(PrefsString, PlayerPrefs.GetInt(PrefsString, (int)DefaultOptionFlags) | (int)OptionFlags.Act3_4);
 			break;
-		// Finishing any of these four scenes sets the EndlessUnlocked bit (2).
+		// Finishing any of these four scenes sets the EndlessUnlocked bit.
 		case "ActWin3.1":
 		case "ActWin3.2":
 		case "ActWin3.3":
 		case "ActWin3.4":
-			PlayerPrefs.SetInt("Levels_Unlocked", PlayerPrefs.GetInt("Levels_Unlocked", 18) | 2);
+			PlayerPrefs.SetInt(PrefsString, PlayerPrefs.GetInt(PrefsString, (int)DefaultOptionFlags) | (int)OptionFlags.EndlessUnlocked);
 			break;
 		default:
 			return;
@@ -166,7 +163,7 @@ public class EndlessOptionTree : MonoBehaviour
 	public readonly EndlessOptionTree.OptionEvent OnOptionSelected = new EndlessOptionTree.OptionEvent();
 
 	/// <summary>
-	/// This equals 18, the fallback value used with PlayerPrefs.GetInt.
+	/// The flags a fresh install starts with, the fallback value used with PlayerPrefs.GetInt.
 	/// </summary>
 	private const EndlessOptionTree.OptionFlags DefaultOptionFlags = EndlessOptionTree.OptionFlags.EndlessUnlocked | EndlessOptionTree.OptionFlags.Act1_1;
 
