@@ -111,8 +111,7 @@ public class CreditsUI : MonoBehaviour
 		// blackbarHeight.
 		while (Time.time - cineEndTime < 0f)
 		{
-			Vector2 sizeDelta = this.blackbarTop.sizeDelta;
-			float x = sizeDelta.x;
+			float x = this.blackbarTop.sizeDelta.x;
 			float y = cineHeight * (Time.time - cineEndTime + this.cinematicFadeTime) / this.cinematicFadeTime;
 			this.blackbarTop.sizeDelta = new Vector2(x, y);
 			this.blackbarBot.sizeDelta = new Vector2(x, y);

@@ -27,7 +27,7 @@ public class DebugScreen : MonoBehaviour
 	private void Awake()
 	{
 		// The panel starts hidden.
-		base.gameObject.SetActive(value: false);
+		gameObject.SetActive(false);
 	}
 
 	private void ChangeScene()

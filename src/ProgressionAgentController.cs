@@ -353,11 +353,11 @@ public class ProgressionAgentController : MonoBehaviour {
     IEnumerator Leave(AgentActionSystem.State.Context context) {
 
         Debug.Log("LEAVING");
-        MusicControl musicer = GameObject.FindObjectOfType<MusicControl>();
-        if (musicer != null) {
+        MusicControl musicControl = GameObject.FindObjectOfType<MusicControl>();
+        if (musicControl != null) {
             // Restarts the music and customer spawning paused while the critic was present; a
             // scene with no AgentSpawner makes this fail.
-            GameObject.FindObjectOfType<MusicControl>().Start();
+            musicControl.Start();
         }
         GameObject.FindObjectOfType<AgentSpawner>().StartCustomerSpawning();
 

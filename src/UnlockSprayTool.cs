@@ -14,7 +14,7 @@ public class UnlockSprayTool : MonoBehaviour
     [SerializeField, Translateable(Description = "Notification title for unlocking a new tool")]
     private string notificationHeader = "Tool Unlocked";
 
-    [SerializeField, Translateable(Description = "Notification title for unlocking a new tool")]
+    [SerializeField, Translateable(Description = "Notification text for unlocking a new tool")]
     private string notificationText = "You have unlocked a new tool";
 
     private void OnEnable() {

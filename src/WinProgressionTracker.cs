@@ -143,8 +143,8 @@ public class WinProgressionTracker : ProgressionTracker
         var allCustomers = FindObjectsOfType<AICustomerController>();
         // Locks every agent interactable so no new interactions start while waiting for customers
         // to go idle.
-        foreach (var customer in FindObjectsOfType<AgentInteractable>()) {
-            customer.isLocked = true;
+        foreach (var interactable in FindObjectsOfType<AgentInteractable>()) {
+            interactable.isLocked = true;
         }
 
         Debug.Log("Waiting for customers");
@@ -174,17 +174,17 @@ public class WinProgressionTracker : ProgressionTracker
         SceneTransitioner.LoadScene(winLevelName);
 
         // Reset bloom
-        Bloom cam = CameraController.main.GetComponent<Bloom>();
-        if (cam != null) {
-            float prev = cam.bloomIntensity;
+        Bloom bloom = CameraController.main.GetComponent<Bloom>();
+        if (bloom != null) {
+            float prev = bloom.bloomIntensity;
             float t = Time.time;
             // Blends bloom back to its value from before the buildup over 2 seconds, then sets it
             // exactly.
             while (Time.time < t + 2f) {
-                cam.bloomIntensity = Mathf.Lerp(prev, startBloomIntensity, (Time.time - t) / 2f);
+                bloom.bloomIntensity = Mathf.Lerp(prev, startBloomIntensity, (Time.time - t) / 2f);
                 yield return null;
             }
-            cam.bloomIntensity = startBloomIntensity;
+            bloom.bloomIntensity = startBloomIntensity;
         }
     }
 }
