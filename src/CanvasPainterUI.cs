@@ -35,7 +35,7 @@ public class CanvasPainterUI : MonoBehaviour
 
     // Plain colour values are captured once from the palette swatches and later handed to the
     // finished painting.
-    _colors = colors.ConvertAll(x => (Color)x.color).ToArray();
+    _colors = colors.ConvertAll(x => x.color).ToArray();
 
     // selectedColor must be non-null before SetSelectedColor, which resets the previous
     // selection's scale.
@@ -57,7 +57,7 @@ public class CanvasPainterUI : MonoBehaviour
     openTime = Time.time;
     // Placement only starts when some frame in the scene is still empty; otherwise pressing Done
     // just adds time.
-    if(FindObjectsOfType<InteractablePainting>().Any(x => !((InteractablePainting)x).container.hasPainting))StartCoroutine(PaintingPlacer());
+    if(FindObjectsOfType<InteractablePainting>().Any(x => !x.container.hasPainting))StartCoroutine(PaintingPlacer());
   }
 
   private void SetVisibility(bool visible)
@@ -86,7 +86,7 @@ public class CanvasPainterUI : MonoBehaviour
     CameraController.main.PanTowards(session.easel.camPlacementPoint, CameraController.RotationBlendMode.BlendFromToOnly, 1f);
 
     var paintings = FindObjectsOfType<InteractablePainting>();
-    var snap = paintings.Where(p => !((InteractablePainting)p).container.hasPainting).First();
+    var snap = paintings.Where(p => !p.container.hasPainting).First();
 
     var painting = session.easel.TakeCurrentPainting();
     // The agent's obstacle is turned off a frame before its navigation agent is turned on, since

@@ -23,8 +23,6 @@ public class HistogramEvaluator
 
             Color[] texColors = texture.GetPixels();
 
-            int s = splitBy;
-
             chunks = new HistogramChunk[splitBy * splitBy];
 
             // The chunk array is already allocated, so each struct element is written in place.
@@ -49,7 +47,7 @@ public class HistogramEvaluator
             {
                 for (int x = 0; x < texture.width; x++)
                 {
-                    int idx = (x / chunkWidth) + (y / chunkHeight) * s;
+                    int idx = (x / chunkWidth) + (y / chunkHeight) * splitBy;
 
                     Color c = texColors[x + y * texture.width];
                     // Scales a 0-1 channel to a bucket: with 8 buckets, 0.5 maps to bucket 3 and
@@ -89,11 +87,11 @@ public class HistogramEvaluator
     }
     public static HistogramEvaluator Create(string path)
     {
-        return new HistogramEvaluator() { histogram = (Histogram)JsonUtility.FromJson<Histogram>(File.ReadAllText(path)) };
+        return new HistogramEvaluator() { histogram = JsonUtility.FromJson<Histogram>(File.ReadAllText(path)) };
     }
     public static HistogramEvaluator CreateFromText(string text)
     {
-        return new HistogramEvaluator() { histogram = (Histogram)JsonUtility.FromJson<Histogram>(text) };
+        return new HistogramEvaluator() { histogram = JsonUtility.FromJson<Histogram>(text) };
     }
 
     private void SaveToFile()

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using RandomFair = UnityEngine.Random;
 
 /// <summary>
 /// Brush that paints at a point trailing the pointer, easing toward it, and shows a separate cursor
