@@ -301,15 +301,15 @@ public class Player : MonoSingleton<Player>
             var currentEasel = FindObjectOfType<InteractableEasel>();
             if(currentEasel.painting != null)
             {
-                var cP = UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).GetComponentInChildren<CanvasPainter>(true);
-                var canvasCopy = cP.GetCanvasCopy();
+                var canvasPainter = UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).GetComponentInChildren<CanvasPainter>(true);
+                var canvasCopy = canvasPainter.GetCanvasCopy();
 
                 playerSaveData.easelPainting = new SerializedEaselPainting()
                 {
                     bytes = canvasCopy.EncodeToPNG(),
                     width = canvasCopy.width,
                     height = canvasCopy.height,
-                    strokeRecord = cP.ReadStrokeRecord().Serialize(),
+                    strokeRecord = canvasPainter.ReadStrokeRecord().Serialize(),
                     hasPainting = true
                 };
             }
@@ -466,7 +466,7 @@ public class Player : MonoSingleton<Player>
         {
             CanContinue = false,
             historicalPaintings = new SerializedHistoricalPainting[0],
-            fame = new float[8],
+            fame = new float[(int)AICustomerPersona.Faction.End],
             money = economy.StartMoney,
             sceneName = "Act1.1",
             scenePaintings = new SerializedPainting[0],

@@ -15,7 +15,7 @@ public class SerializedStrokeRecord {
 	public SerializedStroke[] strokes { get; set; }
 
 	/// <summary>
-	/// A lightweight version of the DistanceStroke class.
+	/// A lightweight version of the StrokeRecorder.Stroke class.
 	/// </summary>
 	[Serializable]
 	public class SerializedStroke {

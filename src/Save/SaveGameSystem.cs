@@ -41,8 +41,7 @@ namespace Save
 		    {
 				string json = File.ReadAllText(path);
 				// JsonUtility throws on malformed JSON and returns null for empty text.
-				object save = JsonUtility.FromJson<PlayerSessionData>(json);
-				return save as PlayerSessionData;
+				return JsonUtility.FromJson<PlayerSessionData>(json);
 			    
 		    }
 		    else
