@@ -75,21 +75,21 @@ public class EconomyOverviewUI : MonoBehaviour
 		this.currentWeekParent.DetachChildren();
 		// The inner join keeps only the categories present in both weeks; each row is (key,
 		// last-week sum, current sum).
-		fc<string, int, int>[] sortedBalance = MonoSingleton<Player>.Instance.economy.PlayerBudget.budgetItems.Join(MonoSingleton<Player>.Instance.economy.LastWeekBudget.budgetItems, (KeyValuePair<string, List<PlayerBalance.BalanceItem>> cat) => cat.Key, (KeyValuePair<string, List<PlayerBalance.BalanceItem>> pCat) => pCat.Key, (KeyValuePair<string, List<PlayerBalance.BalanceItem>> cat, KeyValuePair<string, List<PlayerBalance.BalanceItem>> pCat) => new fc<string, int, int>(cat.Key, pCat.Value.Sum((PlayerBalance.BalanceItem v) => v.amount), cat.Value.Sum((PlayerBalance.BalanceItem v) => v.amount))).ToArray<fc<string, int, int>>();
+		BudgetRow<string, int, int>[] sortedBalance = MonoSingleton<Player>.Instance.economy.PlayerBudget.budgetItems.Join(MonoSingleton<Player>.Instance.economy.LastWeekBudget.budgetItems, (KeyValuePair<string, List<PlayerBalance.BalanceItem>> cat) => cat.Key, (KeyValuePair<string, List<PlayerBalance.BalanceItem>> pCat) => pCat.Key, (KeyValuePair<string, List<PlayerBalance.BalanceItem>> cat, KeyValuePair<string, List<PlayerBalance.BalanceItem>> pCat) => new BudgetRow<string, int, int>(cat.Key, pCat.Value.Sum((PlayerBalance.BalanceItem v) => v.amount), cat.Value.Sum((PlayerBalance.BalanceItem v) => v.amount))).ToArray<BudgetRow<string, int, int>>();
 		// Categories that appear only this week get a last-week value of 0.
-		IEnumerable<fc<string, int, int>> currentOnly = from c in MonoSingleton<Player>.Instance.economy.PlayerBudget.budgetItems
-		where !sortedBalance.Any((fc<string, int, int> f) => f.key.Equals(c.Key))
-		select new fc<string, int, int>(c.Key, 0, c.Value.Sum((PlayerBalance.BalanceItem v) => v.amount));
+		IEnumerable<BudgetRow<string, int, int>> currentOnly = from c in MonoSingleton<Player>.Instance.economy.PlayerBudget.budgetItems
+		where !sortedBalance.Any((BudgetRow<string, int, int> f) => f.key.Equals(c.Key))
+		select new BudgetRow<string, int, int>(c.Key, 0, c.Value.Sum((PlayerBalance.BalanceItem v) => v.amount));
 		// Categories that appear only last week get a current value of 0.
-		IEnumerable<fc<string, int, int>> lastWeekOnly = from p in MonoSingleton<Player>.Instance.economy.LastWeekBudget.budgetItems
-		where !sortedBalance.Any((fc<string, int, int> f) => f.key.Equals(p.Key))
-		select new fc<string, int, int>(p.Key, p.Value.Sum((PlayerBalance.BalanceItem v) => v.amount), 0);
+		IEnumerable<BudgetRow<string, int, int>> lastWeekOnly = from p in MonoSingleton<Player>.Instance.economy.LastWeekBudget.budgetItems
+		where !sortedBalance.Any((BudgetRow<string, int, int> f) => f.key.Equals(p.Key))
+		select new BudgetRow<string, int, int>(p.Key, p.Value.Sum((PlayerBalance.BalanceItem v) => v.amount), 0);
 		// Order: shared categories first, then current-only, then last-week-only. Within each
 		// group the order follows the dictionary enumeration.
-		sortedBalance = sortedBalance.Concat(currentOnly).Concat(lastWeekOnly).ToArray<fc<string, int, int>>();
+		sortedBalance = sortedBalance.Concat(currentOnly).Concat(lastWeekOnly).ToArray<BudgetRow<string, int, int>>();
 		int lastWeekTotal = 0;
 		int currentWeekTotal = 0;
-		foreach (fc<string, int, int> entry in sortedBalance)
+		foreach (BudgetRow<string, int, int> entry in sortedBalance)
 		{
 			// A negative current sum is shown as 0 and adds nothing to the current total.
 			// Last-week sums are used as they are.

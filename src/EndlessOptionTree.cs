@@ -18,23 +18,23 @@ public class EndlessOptionTree : MonoBehaviour
 		if ((optionFlags & EndlessOptionTree.OptionFlags.CheckedSteam) != EndlessOptionTree.OptionFlags.CheckedSteam)
 		{
 			optionFlags |= EndlessOptionTree.OptionFlags.CheckedSteam;
-			foreach (fg<SteamIntegration.Achivement, EndlessOptionTree.OptionFlags> pair in new fg<SteamIntegration.Achivement, EndlessOptionTree.OptionFlags>[]
+			foreach (AchievementUnlock<SteamIntegration.Achivement, EndlessOptionTree.OptionFlags> pair in new AchievementUnlock<SteamIntegration.Achivement, EndlessOptionTree.OptionFlags>[]
 			{
-				new fg<SteamIntegration.Achivement, EndlessOptionTree.OptionFlags>(SteamIntegration.Achivement.CompleteAct1, EndlessOptionTree.OptionFlags.Act1_1),
-				new fg<SteamIntegration.Achivement, EndlessOptionTree.OptionFlags>(SteamIntegration.Achivement.CompleteAct2_1, EndlessOptionTree.OptionFlags.Act2_1),
-				new fg<SteamIntegration.Achivement, EndlessOptionTree.OptionFlags>(SteamIntegration.Achivement.CompleteAct2_2, EndlessOptionTree.OptionFlags.Act2_2),
-				new fg<SteamIntegration.Achivement, EndlessOptionTree.OptionFlags>(SteamIntegration.Achivement.CompleteAct3_1, EndlessOptionTree.OptionFlags.Act3_1),
-				new fg<SteamIntegration.Achivement, EndlessOptionTree.OptionFlags>(SteamIntegration.Achivement.CompleteAct3_2, EndlessOptionTree.OptionFlags.Act3_2),
-				new fg<SteamIntegration.Achivement, EndlessOptionTree.OptionFlags>(SteamIntegration.Achivement.CompleteAct3_3, EndlessOptionTree.OptionFlags.Act3_3),
-				new fg<SteamIntegration.Achivement, EndlessOptionTree.OptionFlags>(SteamIntegration.Achivement.CompleteAct3_4, EndlessOptionTree.OptionFlags.Act3_4),
-				new fg<SteamIntegration.Achivement, EndlessOptionTree.OptionFlags>(SteamIntegration.Achivement.ReachEuphoria, EndlessOptionTree.OptionFlags.EndlessUnlocked)
+				new AchievementUnlock<SteamIntegration.Achivement, EndlessOptionTree.OptionFlags>(SteamIntegration.Achivement.CompleteAct1, EndlessOptionTree.OptionFlags.Act1_1),
+				new AchievementUnlock<SteamIntegration.Achivement, EndlessOptionTree.OptionFlags>(SteamIntegration.Achivement.CompleteAct2_1, EndlessOptionTree.OptionFlags.Act2_1),
+				new AchievementUnlock<SteamIntegration.Achivement, EndlessOptionTree.OptionFlags>(SteamIntegration.Achivement.CompleteAct2_2, EndlessOptionTree.OptionFlags.Act2_2),
+				new AchievementUnlock<SteamIntegration.Achivement, EndlessOptionTree.OptionFlags>(SteamIntegration.Achivement.CompleteAct3_1, EndlessOptionTree.OptionFlags.Act3_1),
+				new AchievementUnlock<SteamIntegration.Achivement, EndlessOptionTree.OptionFlags>(SteamIntegration.Achivement.CompleteAct3_2, EndlessOptionTree.OptionFlags.Act3_2),
+				new AchievementUnlock<SteamIntegration.Achivement, EndlessOptionTree.OptionFlags>(SteamIntegration.Achivement.CompleteAct3_3, EndlessOptionTree.OptionFlags.Act3_3),
+				new AchievementUnlock<SteamIntegration.Achivement, EndlessOptionTree.OptionFlags>(SteamIntegration.Achivement.CompleteAct3_4, EndlessOptionTree.OptionFlags.Act3_4),
+				new AchievementUnlock<SteamIntegration.Achivement, EndlessOptionTree.OptionFlags>(SteamIntegration.Achivement.ReachEuphoria, EndlessOptionTree.OptionFlags.EndlessUnlocked)
 			})
 			{
 				bool achieved;
 				// A failed achievement query is treated the same as an achievement not yet earned.
-				if (MonoSingleton<Player>.Instance.steam.GetUserAchievement(pair.ach, out achieved) && achieved)
+				if (MonoSingleton<Player>.Instance.steam.GetUserAchievement(pair.achievement, out achieved) && achieved)
 				{
-					optionFlags |= pair.opt;
+					optionFlags |= pair.option;
 				}
 			}
 			// The result is written under the same key that UnlockAct and Start use.
