@@ -8,18 +8,18 @@ public class GraphicalTrip : MonoBehaviour
     public float duration;
 
     bool active = false;
-    Color c;
-    Color c2;
+    Color screenColor;
+    Color vignetteColor;
     float totalTime = 0f;
 
     void Start()
     {
-        c = whiteScreen.color;
-        c2 = whiteVignette.color;
-        c.a = 1;
-        c2.a = 1;
-        whiteScreen.color = c;
-        whiteVignette.color = c2;
+        screenColor = whiteScreen.color;
+        vignetteColor = whiteVignette.color;
+        screenColor.a = 1;
+        vignetteColor.a = 1;
+        whiteScreen.color = screenColor;
+        whiteVignette.color = vignetteColor;
         whiteScreen.canvasRenderer.SetAlpha(0);
         whiteVignette.canvasRenderer.SetAlpha(0);
 
@@ -38,8 +38,8 @@ public class GraphicalTrip : MonoBehaviour
         while (active && totalTime < duration)
         {
             totalTime += Time.deltaTime;
-            c.a +=Time.deltaTime * .01f;
-            c2.a += Time.deltaTime * .01f;
+            screenColor.a +=Time.deltaTime * .01f;
+            vignetteColor.a += Time.deltaTime * .01f;
             
         }
     }

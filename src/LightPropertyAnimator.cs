@@ -25,7 +25,7 @@ public class LightPropertyAnimator : MonoBehaviour
     void Update()
     {
         // The curve is sampled by frame count, not time, so its speed depends on frame rate.
-        float i = intensity.Evaluate((float)Time.frameCount);
+        float i = intensity.Evaluate(Time.frameCount);
         li.intensity = origIntens + (i*intensityMult);
         li.range = origRange + (i*rangeMult);
         // Position is applied before pos is updated, so it lags the curve by one frame.

@@ -24,13 +24,13 @@ public class SuperInputField : InputField
 		RectTransform rectT = transform.parent.GetComponent<RectTransform>();
 		// Preferred height is clamped to 80 through 800 and doubled plus 10, so the parent ranges
 		// from 170 to 1610.
-		float neweight = Mathf.Clamp(gen.GetPreferredHeight(m_Text, settings), 80, 800);
+		float newHeight = Mathf.Clamp(gen.GetPreferredHeight(m_Text, settings), 80, 800);
 
-		rectT.sizeDelta = new Vector2(rectT.sizeDelta.x, neweight * 2 + 10);
+		rectT.sizeDelta = new Vector2(rectT.sizeDelta.x, newHeight * 2 + 10);
 
 		RectTransform parentT = rectT.parent.GetComponent<RectTransform>();
 		parentT.sizeDelta = new Vector2(parentT.sizeDelta.x, rectT.sizeDelta.y + parentPadding);
 
-		Debug.Log((neweight) + " <<<");
+		Debug.Log((newHeight) + " <<<");
 	}
 }

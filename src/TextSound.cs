@@ -17,7 +17,7 @@ public class TextSound : MonoBehaviour {
     public void PlayTextSound()
     {
         // Replacing the clip and calling Play cuts off any blip still sounding.
-        TextAudioSource.clip = (TextSounds[Random.Range(0, TextSounds.Length)]);
+        TextAudioSource.clip = TextSounds[Random.Range(0, TextSounds.Length)];
         TextAudioSource.Play();
     }
 }

@@ -49,13 +49,13 @@ public class UISystem : MonoBehaviour
     Stack<Panel> panelStateStack = new Stack<Panel>();
 
     /// <summary>
-    /// 256 is halved 8 times, giving 9. This matches the nine panels from EASEL up to PAUSE_PANEL.
+    /// The bit of PAUSE_PANEL, 256, is halved 8 times, giving 9: the nine panels from EASEL up to it.
     /// </summary>
     public static int N_PANELS
     {
         get
         {
-            int x = 256;
+            int x = (int)Panel.PAUSE_PANEL;
             int panels = 1;
             while (x > 1)
             {

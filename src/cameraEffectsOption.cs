@@ -42,7 +42,7 @@ public class cameraEffectsOption : MonoBehaviour
 
     public readonly FXOption<Bloom> BloomOption =
         new FXOption<Bloom>("Bloom", c => c.bloom);
-    public readonly FXOption<ScreenSpaceAmbientOcclusion> SESSAOOption =
+    public readonly FXOption<ScreenSpaceAmbientOcclusion> AOOption =
         new FXOption<ScreenSpaceAmbientOcclusion>("AO", c => c.sessao);
     public readonly FXOption<CameraWaver> CameraWaverOption =
         new FXOption<CameraWaver>("CameraWaver", c => c.waver, true);
@@ -54,20 +54,20 @@ public class cameraEffectsOption : MonoBehaviour
     {
         // Fix cases where value exists but component is null, force update values
         BloomOption.SetValue(BloomOption.GetValue());
-        SESSAOOption.SetValue(SESSAOOption.GetValue());
+        AOOption.SetValue(AOOption.GetValue());
         CameraWaverOption.SetValue(CameraWaverOption.GetValue());
         FrustumJitterOption.SetValue(FrustumJitterOption.GetValue());
 
         // Toggles are set before their listeners exist, so these assignments do not call SetValue
         // again.
         bloomButton.isOn = BloomOption.GetValue();
-        AOButton.isOn = SESSAOOption.GetValue();
+        AOButton.isOn = AOOption.GetValue();
         CameraWaverButton.isOn = CameraWaverOption.GetValue();
         FrustumJitterButton.isOn = FrustumJitterOption.GetValue();
 
         // Add toggle listeners
         bloomButton.onValueChanged.AddListener(b => BloomOption.SetValue(b));
-        AOButton.onValueChanged.AddListener(b => SESSAOOption.SetValue(b));
+        AOButton.onValueChanged.AddListener(b => AOOption.SetValue(b));
         CameraWaverButton.onValueChanged.AddListener(b => CameraWaverOption.SetValue(b));
         FrustumJitterButton.onValueChanged.AddListener(b => FrustumJitterOption.SetValue(b));
     }
