@@ -32,7 +32,7 @@ public class TwitterPaintingSharer : MonoBehaviour
             if (!painting.isPortrait)
             {
                 Color32[] sourcePixels = painting.source.GetPixels32();
-                Color32[] newversOfPixels = new Color32[sourcePixels.Length];
+                Color32[] rotatedPixels = new Color32[sourcePixels.Length];
                 for (var i = 0; i < painting.source.height; i++)
                 {
                     for (var j = 0; j < painting.source.width; j++)
@@ -40,7 +40,7 @@ public class TwitterPaintingSharer : MonoBehaviour
                         // Source pixel at row i, column j goes to row j, column height-1-i of a
                         // texture as wide as the source is high, the same quarter turn the preview
                         // shows. For a 4x2 source, index 0 lands at index 1.
-                        newversOfPixels[
+                        rotatedPixels[
                             j * painting.source.height + (painting.source.height - 1 - i)] =
                             sourcePixels[i * painting.source.width + j];
                     }
@@ -48,10 +48,9 @@ public class TwitterPaintingSharer : MonoBehaviour
                 }
                 
                 // Width and height swap for the turned image.
-                Texture2D t = new Texture2D(painting.source.height, painting.source.width);
-                t.SetPixels32(newversOfPixels);
-                t.Apply();
-                tex = t;
+                tex = new Texture2D(painting.source.height, painting.source.width);
+                tex.SetPixels32(rotatedPixels);
+                tex.Apply();
             }
             else
             {
