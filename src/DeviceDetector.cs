@@ -19,9 +19,8 @@ public class DeviceDetector
                 initialized = true;
                 // Example: 1080x1920 at 440 dpi gives 2.45 by 4.36 inches, which is about 5.0
                 // inches, so it counts as a phone.
-                Platform pl = DeviceDiagonalSizeInInches() > 6.5f ? Platform.Tablet : Platform.Phone;
-                platform = pl;
-                return pl;
+                platform = DeviceDiagonalSizeInInches() > 6.5f ? Platform.Tablet : Platform.Phone;
+                return platform;
             } 
             else
             {

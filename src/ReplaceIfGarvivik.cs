@@ -34,7 +34,7 @@ public class ReplaceIfGarvivik : MonoBehaviour
         // Avatar values outside the sprites array are logged and the current sprite is kept.
         if (i >= 0 && i < sprites.Length)
         {
-            img.sprite = sprites[(int) AvatarSelection.Instance.CurrentAvatar];
+            img.sprite = sprites[i];
         }
         else
         {

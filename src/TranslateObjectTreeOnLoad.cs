@@ -53,11 +53,11 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
     {
         // A stack, so the walk is depth-first; the order only matters when one component's
         // translation depends on another's.
-        Stack<Transform> queue = new Stack<Transform>();
-        queue.Push(transform);
-        while (queue.Any())
+        Stack<Transform> toVisit = new Stack<Transform>();
+        toVisit.Push(transform);
+        while (toVisit.Any())
         {
-            Transform visiting = queue.Pop();
+            Transform visiting = toVisit.Pop();
 
             // Every component on the node is visited, both whole-object translation and per-field
             // attributes; a component may use both.
@@ -84,7 +84,7 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
             // translated before its children.
             for (int i = 0; i < visiting.childCount; i++)
             {
-                queue.Push(visiting.GetChild(i));
+                toVisit.Push(visiting.GetChild(i));
             }
         }
     }
@@ -147,7 +147,7 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
     /// Menu entry to recompute the source names by hand without touching another inspector value.
     /// </summary>
     [ContextMenu("Refresh")]
-    void Updoot()
+    void Refresh()
     {
         OnValidate();
     }
