@@ -133,8 +133,8 @@ public class CanvasEvaluator: IDisposable
         }
         var colors = colorComplexity.EvaluteColors(colorsUsed);
 
-        // 100 islands or more gives full complexity: 50 islands gives 0.5.
-        evalScore.colorComplexity = Mathf.Clamp01(colors.colorIslands / 100f);
+        // MaxColorIslands or more gives full complexity: 50 islands gives 0.5.
+        evalScore.colorComplexity = Mathf.Clamp01(colors.colorIslands / (float)MaxColorIslands);
         // Share of each colour in the total, e.g. counts 3 and 1 give 0.75 and 0.25.
         evalScore.colorDominance = colors.colorQuantity.Select(v => (float)v / (float)colors.colorQuantity.Sum()).ToArray();
 
