@@ -77,7 +77,7 @@ public class CreditsUI : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Each block fades in over its own duration, then fades out over 0.5 s, and the next block
+	/// Each block fades in over its own duration, then fades out over FadeTime, and the next block
 	/// starts 1 s later. An empty sequence finishes at once.
 	/// </summary>
 	private IEnumerator EpilogueSequence(IEnumerable<EndScreenTextSequencePart> sequence, Color color)
@@ -90,7 +90,7 @@ public class CreditsUI : MonoBehaviour
 			this.epilogueText.text = block.text;
 			this.epilogueText.CrossFadeAlpha(1f, block.duration, true);
 			yield return new WaitForSeconds(block.duration);
-			this.epilogueText.CrossFadeAlpha(0f, 0.5f, true);
+			this.epilogueText.CrossFadeAlpha(0f, EndScreenTextSequencePart.FadeTime, true);
 			yield return new WaitForSeconds(1f);
 		}
 	}
