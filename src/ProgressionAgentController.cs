@@ -149,6 +149,7 @@ public class ProgressionAgentController : MonoBehaviour {
                     func = (context, obj) => {
 
                         MonoSingleton<Player>.Instance.steam.SetUserAchievement(achievementToTrigger);
+                        EndlessOptionTree.UnlockAct(gameObject.scene.name);
 
                         Debug.Log("A modest evaluation");
                         var lua = new MoonSharp.Interpreter.Script();

@@ -169,6 +169,7 @@ public class WinProgressionTracker : ProgressionTracker
             tripper.mainShot.TransitionTo(2);
 
         Player.Instance.steam.SetUserAchievement(achievementToTrigger);
+        EndlessOptionTree.UnlockAct(gameObject.scene.name);
         // The scene change runs on the persistent transitioner, so the bloom reset below keeps
         // running while the curtains close.
         SceneTransitioner.LoadScene(winLevelName);

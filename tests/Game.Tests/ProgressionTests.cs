@@ -42,8 +42,11 @@ public class ProgressionTests
         EngineLoop.Frame(1f / 30f);
         Assert.Equal(1, Notices("Tool Unlocked"));
 
+        PlayerPrefs.SetInt(EndlessOptionTree.PrefsString, 3);
         Player.Instance.AddFame(AICustomerPersona.Faction.Punk, 0.3f);
         Act.RunUntil(() => UISystem.instance.panelStates == UISystem.Panel.WIN_PANEL, 120);
+        // The review sets the act's bit (Act1_1, 16) among the unlocked acts, cleared here before it.
+        Assert.Equal(3 | 16, PlayerPrefs.GetInt(EndlessOptionTree.PrefsString));
         var win = UISystem.instance.GetPanel<WinUI>(UISystem.Panel.WIN_PANEL);
         Assert.Contains(win.transform.Find("content").GetComponent<Text>().text,
             new[] { "Daring and new. The city will talk about this one.", "I have not seen anything like it." });
@@ -83,6 +86,13 @@ public class ProgressionTests
 
         Player.Instance.AddFame(AICustomerPersona.Faction.Punk, 0.1f);
         Act.RunUntil(() => SceneManager.GetActiveScene().name == "ActWin3.1");
+        // The won act is offered in the endless tree from then on.
+        UISystem.instance.PushPanelState(UISystem.Panel.MAIN_MENU);
+        EngineLoop.Frame(1f / 30f);
+        var menu = UISystem.instance.GetPanelObject(UISystem.Panel.MAIN_MENU);
+        menu.SendMessage("OnEndlessButtonPressed");
+        Assert.True(menu.transform.Find("EndlessOptionTree/Act3_1").GetComponent<Button>().interactable);
+        Assert.False(menu.transform.Find("EndlessOptionTree/Act3_2").GetComponent<Button>().interactable);
         Game.AssertNoErrors();
     }
 
